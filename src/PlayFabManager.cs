@@ -120,7 +120,7 @@ public class PLAYFABManager : MonoBehaviour {
 
 		if (result.InfoResultPayload.PlayerProfile != null) {
 
-			PlayFabData.SERVERDATA.playerName = result.InfoResultPayload.PlayerProfile.DisplayName;
+			PlayFabData.SERVERDATA.playerName = result.InfoResultPayload.PlayerProfile.DisplayName ?? PlayFabData.SERVERDATA.playerName;
 			PlayFabData.SERVERDATA.playerID = "PLAYERID : " + result.InfoResultPayload.PlayerProfile.PlayerId;
 			PlayFabData.SERVERDATA.avatarURL = result.InfoResultPayload.PlayerProfile.AvatarUrl;
 			if (result.InfoResultPayload.AccountInfo.FacebookInfo != null) {
