@@ -90,6 +90,7 @@ namespace Host
         static string Describe(GameObject o)
         {
             StringBuilder s = new StringBuilder(PathOf(o.transform) + (o.activeInHierarchy ? "" : " (inactive)"));
+            if (!(o.transform is RectTransform)) s.Append(" at " + o.transform.position);
             if (o.GetComponent<Text>() is Text text) s.Append(" text \"" + text.text + "\"");
             if (o.GetComponent<Image>() is Image image && image.sprite != null) s.Append(" sprite " + image.sprite.name);
             if (o.GetComponent<Slider>() is Slider slider) s.Append(" value " + slider.value.ToString(CultureInfo.InvariantCulture));

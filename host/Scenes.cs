@@ -141,7 +141,7 @@ namespace Host
             pfm.accountPanelOfflineMode = Inactive(UI("AccountPanelOffline", account));
             pfm.accountPanelOfflineWifiIcon = Inactive(UI("WifiIcon", pfm.accountPanelOfflineMode.transform, typeof(Image)));
             pfm.accountPanelOfflineReloadIcon = Inactive(UI("ReloadIcon", pfm.accountPanelOfflineMode.transform, typeof(Image)));
-            Button("ReloadButton", pfm.accountPanelOfflineMode.transform, () => { pfm.accountPanelOfflineReloadIcon.SetActive(true); pfm.GetPlayerAllGameDetails(); });
+            Button("ReloadButton", pfm.accountPanelOfflineMode.transform, pfm.GetPlayerAllGameDetails);
             pfm.accountPanelOnlineMode = Inactive(UI("AccountPanelOnline", account));
             Label("PlayerName", pfm.accountPanelOnlineMode.transform);
             pfm.profilePanelImage = UI("ProfileImage", pfm.accountPanelOnlineMode.transform, typeof(Image)).GetComponent<Image>();

@@ -1,20 +1,23 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Loader;
 using System.Text.Json.Nodes;
 using Xunit;
 
 namespace Tests
 {
-    // Starts the game as a player does, in its own process with its own device, save folder and
-    // stand-in server folder, types commands and returns all that it printed.
+    // A device on which the game starts as a player starts it: each Start is a fresh run of the
+    // host, in its own load context (fresh static state), with this device's id, save folder and
+    // settings, on a stand-in server folder that devices may share.
     public class Player
     {
         public readonly string Data, Server;
         public string Device = "device-a", FacebookUser;
         public bool Offline;
+        AssemblyLoadContext run;
 
         public Player(string server = null)
         {
@@ -23,28 +26,70 @@ namespace Tests
             Server = server ?? Path.Combine(root, "server");
         }
 
-        public string Play(params string[] commands)
+        class Run : AssemblyLoadContext
         {
-            ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll"))
+            public Run() : base(isCollectible: true) { }
+            protected override Assembly Load(AssemblyName name)
             {
-                RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false
-            };
-            start.Environment["GAME_DATA_DIR"] = Data;
-            start.Environment["GAME_SERVER_DIR"] = Server;
-            start.Environment["GAME_DEVICE_ID"] = Device;
-            start.Environment["GAME_OFFLINE"] = Offline ? "1" : "0";
-            start.Environment["GAME_FACEBOOK_USER"] = FacebookUser ?? string.Empty;
-            using Process p = Process.Start(start);
-            p.StandardInput.Write(string.Join("\n", commands) + "\n");
-            p.StandardInput.Close();
-            string output = p.StandardOutput.ReadToEnd();
-            p.WaitForExit();
-            Assert.DoesNotContain("Exception:", output);
-            return output;
+                string file = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
+                return name.Name != "Tests" && File.Exists(file) && !name.Name.StartsWith("System") && !name.Name.StartsWith("xunit") ? LoadFromAssemblyPath(file) : null;
+            }
+        }
+
+        object Call(string method, params object[] args)
+        {
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", Data);
+            Environment.SetEnvironmentVariable("GAME_SERVER_DIR", Server);
+            Environment.SetEnvironmentVariable("GAME_DEVICE_ID", Device);
+            Environment.SetEnvironmentVariable("GAME_OFFLINE", Offline ? "1" : "0");
+            Environment.SetEnvironmentVariable("GAME_FACEBOOK_USER", FacebookUser);
+            TextWriter console = Console.Out;
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                using (run.EnterContextualReflection())
+                    return run.LoadFromAssemblyName(new AssemblyName("Host")).GetType("Host.Program").GetMethod(method).Invoke(null, args);
+            }
+            finally
+            {
+                Console.SetOut(console);
+                Assert.DoesNotContain("Exception:", output.ToString());
+                last = output.ToString();
+            }
+        }
+
+        string last;
+
+        // Starts the game: loading, login and the menu. Returns what it printed.
+        public string Start()
+        {
+            run = new Run();
+            Call("Start");
+            return last;
+        }
+
+        // Types commands; returns what they and the frames they ran printed.
+        public string Do(params string[] commands)
+        {
+            string all = string.Empty;
+            foreach (string c in commands) all += (string)Call("Run", c) + last;
+            return all;
+        }
+
+        // Sets a static field of a stand-in in this run, as a test's own call.
+        public void Set(string type, string field, object value)
+        {
+            Type t = run.Assemblies.Select(a => a.GetType(type)).First(x => x != null);
+            FieldInfo f = t.GetField(field);
+            f.SetValue(null, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, (string)value) : value);
         }
 
         // The stand-in server's record of this device's account.
         public JsonNode Account() => JsonNode.Parse(File.ReadAllText(Path.Combine(Server, "server.json"))).AsArray()
             .First(a => a["Devices"].AsArray().Any(d => (string)d == Device));
+
+        public static string Show(string output, string path) =>
+            output.Split('\n').LastOrDefault(l => l.Contains(path + " ") || l.EndsWith(path)) ?? string.Empty;
     }
 }
