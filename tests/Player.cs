@@ -32,7 +32,7 @@ namespace Tests
             protected override Assembly Load(AssemblyName name)
             {
                 string file = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
-                return name.Name != "Tests" && File.Exists(file) && !name.Name.StartsWith("System") && !name.Name.StartsWith("xunit") ? LoadFromAssemblyPath(file) : null;
+                return name.Name != "Tests" && File.Exists(file) ? LoadFromAssemblyPath(file) : null;
             }
         }
 
@@ -88,6 +88,19 @@ namespace Tests
         // The stand-in server's record of this device's account.
         public JsonNode Account() => JsonNode.Parse(File.ReadAllText(Path.Combine(Server, "server.json"))).AsArray()
             .First(a => a["Devices"].AsArray().Any(d => (string)d == Device));
+
+        // Changes this device's account on the stand-in server, as other players or earlier play would.
+        public void Edit(Action<JsonObject> change)
+        {
+            string file = Path.Combine(Server, "server.json");
+            JsonArray all = JsonNode.Parse(File.ReadAllText(file)).AsArray();
+            change(all.First(a => a["Devices"].AsArray().Any(d => (string)d == Device)).AsObject());
+            File.WriteAllText(file, all.ToJsonString());
+        }
+
+        // A save on the server, as an upload leaves it: encyclopedia and level entries.
+        public void ServerSave(string blocks, string hammers, string levels) =>
+            Edit(a => a["Data"]["SAVEDATA"] = "{\"BLOCKPEDIADATA\":{" + blocks + "},\"HAMMERPEDIADATA\":{" + hammers + "},\"PROLOGUEDATA\":{" + levels + "}}");
 
         public static string Show(string output, string path) =>
             output.Split('\n').LastOrDefault(l => l.Contains(path + " ") || l.EndsWith(path)) ?? string.Empty;

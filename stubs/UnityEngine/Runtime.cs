@@ -16,7 +16,6 @@ namespace UnityEngine
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<(float at, Object owner, Action act)> timers = new List<(float, Object, Action)>();
         static readonly HashSet<Object> destroyQueue = new HashSet<Object>();
-        static List<Action> posted = new List<Action>();
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         internal static SceneManagement.AsyncOperation loading;
         internal static string activeScene = string.Empty;
@@ -34,7 +33,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject o in roots.ToList()) Kill(o);
-            roots.Clear(); behaviours.Clear(); coroutines.Clear(); timers.Clear(); destroyQueue.Clear(); posted.Clear();
+            roots.Clear(); behaviours.Clear(); coroutines.Clear(); timers.Clear(); destroyQueue.Clear();
             loading = null; activeScene = string.Empty; time = 0; fixedTime = 0;
             Input.touches = new Touch[0];
         }
@@ -58,8 +57,8 @@ namespace UnityEngine
             return o;
         }
 
-        // Runs an action on a later frame, as a service's answer.
-        public static void Post(Action action) => posted.Add(action);
+        // Runs an action a tenth of a second later, as a service's answer.
+        public static void Post(Action action) => Schedule(0.1f, new Object(), action);
 
         public static void Frame(float dt = FixedStep)
         {
@@ -74,9 +73,6 @@ namespace UnityEngine
                 op.progress = 1f;
                 op.isDone = true;
             }
-            List<Action> now = posted;
-            posted = new List<Action>();
-            foreach (Action a in now) Guard(a);
 
             foreach (MonoBehaviour b in Live().Where(b => !b.started).ToList())
             {
