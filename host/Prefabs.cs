@@ -83,7 +83,7 @@ namespace Host
             Animator(cube, Clip("BlockIdle", 0.1f), Clip("BlockHitAnimation", 0.3f));
             Block block = kind == "Puller Block" ? cube.AddComponent<PullerBlock>() : cube.AddComponent<Block>();
             block.blockName = kind;
-            block.blockHealth = kind == "Puller Block" ? 1 : 2;
+            block.blockHealth = kind == "Puller Block" ? 1 : kind == "Stone Block" ? 2 : 3;
             block.blockRules = kind == "Stone Block" ? new[] { "Stone Hammer" } : new string[0];
             block.blockBarrier = Barrier;
             block.blockExplosion = block.lowMeshBlockExplosion = Explosion;

@@ -90,7 +90,8 @@ namespace Host
         static string Describe(GameObject o)
         {
             StringBuilder s = new StringBuilder(PathOf(o.transform) + (o.activeInHierarchy ? "" : " (inactive)"));
-            if (!(o.transform is RectTransform)) s.Append(" at " + o.transform.position);
+            if (o.transform is RectTransform rect) { if (rect.sizeDelta != Vector2.zero) s.Append(" size " + rect.sizeDelta); }
+            else s.Append(" at " + o.transform.position + " turned " + o.transform.rotation.eulerAngles);
             if (o.GetComponent<Text>() is Text text) s.Append(" text \"" + text.text + "\"");
             if (o.GetComponent<Image>() is Image image && image.sprite != null) s.Append(" sprite " + image.sprite.name);
             if (o.GetComponent<Slider>() is Slider slider) s.Append(" value " + slider.value.ToString(CultureInfo.InvariantCulture));
