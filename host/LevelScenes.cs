@@ -172,8 +172,8 @@ namespace Host
             Countdown(Label("CountdownText", sb), "UpdateCountdownTextSpeedBreak");
             lm.speedBreakTimerLabel = Label("SpeedBreakTimerLabel", sb);
             Inactive(lm.speedBreakTimerLabel.gameObject);
-            GameObject Result(string name, string text) =>
-                Animator(Inactive(Label(name, sb, text).gameObject), Clip("speed_break_results_animation", 2f, Event(2f, "SpeedBreakResultsEvent"))).gameObject;
+            GameObject Result(string name, string text) => Animator(Inactive(Label(name, sb, text).gameObject),
+                Clip("speed_break_results_animation", 2f, Event(2f, "SpeedBreakResultsEvent"))).gameObject.AddComponent<GameMenuAnimationScript>().gameObject;
             lm.speedBreakSuccessLabel = Result("SpeedBreakSuccessLabel", "SPEED BREAK SUCCESS");
             lm.speedBreakFailedLabel = Result("SpeedBreakFailedLabel", "SPEED BREAK FAILED");
 

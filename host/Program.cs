@@ -96,6 +96,7 @@ namespace Host
             if (o.GetComponent<Image>() is Image image && image.sprite != null) s.Append(" sprite " + image.sprite.name);
             if (o.GetComponent<Slider>() is Slider slider) s.Append(" value " + slider.value.ToString(CultureInfo.InvariantCulture));
             if (o.GetComponent<InputField>() is InputField input) s.Append(" input \"" + input.text + "\"");
+            if (o.GetComponent<Animator>() is Animator animator && animator.currentState != null) s.Append(" playing " + animator.currentState);
             if (o.GetComponent<Button>() is Button button) s.Append(button.interactable ? " button" : " button (not interactable)");
             return s.ToString();
         }

@@ -1,0 +1,113 @@
+using System.Linq;
+using Xunit;
+
+namespace Tests
+{
+    public class ChallengeTests
+    {
+        [Fact]
+        public void TimeRushCountsDownUnlocksPlayAndEndsWhenTimeRunsOut()
+        {
+            Player player = new Player();
+            player.Start();
+            string three = player.Do("click StartGameButton", "wait 1", "click PrologueButton", "click PrologueLevel2", "wait 3", "show TimeRushScreen/CountdownText", "tap Wood Block/Block", "show BlockStatsPanel");
+            Assert.Contains("CountdownText text \"3\"", three);
+            Assert.Contains("BlockStatsPanel (inactive)", three);
+            Assert.Contains("CountdownText text \"2\"", player.Do("wait 1", "show TimeRushScreen/CountdownText"));
+            string one = player.Do("wait 1", "show TimeRushScreen/CountdownText", "show CloudEffect", "show TimeRushBanner", "show BannerExplosion(Clone)");
+            Assert.Contains("CountdownText text \"1\"", one);
+            Assert.Contains("TimeRushBanner (inactive)", one);
+            Assert.Contains("TimeRushScreen/BannerExplosion(Clone)", one);
+            string go = player.Do("wait 1", "show TimeRushScreen/CountdownText", "tap Wood Block/Block", "show BlockStatsPanel", "show TimerText");
+            Assert.Contains("CountdownText text \"GO\"", go);
+            Assert.DoesNotContain("BlockStatsPanel (inactive)", go);
+            Assert.Contains("TimerText text \"26\"", go);
+
+            string warning = player.Do("wait 21", "show TimerText", "show Stopwatch");
+            Assert.Contains("TimerText text \"5\"", warning);
+            Assert.Contains("Stopwatch playing StopwatchWarning", warning);
+            string end = player.Do("wait 8", "show Stopwatch", "screen");
+            Assert.Contains("no object Stopwatch", end);
+            Assert.Contains("ResultsPanelBody/QuitButton button", end);
+        }
+
+        static Player InSpeedBreak()
+        {
+            Player player = new Player();
+            player.Start();
+            player.ServerSave("", "", "\"PrologueLevel1\":3");
+            player.Edit(a => a["PC"] = 100);
+            player.Start();
+            player.Do("click StartGameButton", "wait 1", "click PrologueButton", "click SpeedBreakPanel(Clone)", "click BringItOnButton", "wait 3");
+            return player;
+        }
+
+        [Fact]
+        public void SpeedBreakTimesTheRunPostsItAndReturnsToTheMenu()
+        {
+            Player player = InSpeedBreak();
+            Assert.Contains("BlockStatsPanel (inactive)", player.Do("show SpeedBreakPanel/CountdownText", "tap Wood Block A/Block", "show BlockStatsPanel"));
+            Assert.Contains("CountdownText text \"GO\"", player.Do("wait 3.5", "show SpeedBreakPanel/CountdownText"));
+            Assert.Matches("SpeedBreakTimerLabel text \"[0-9]+\\.<size=35>[0-9]{2}</size>\"", player.Do("show SpeedBreakTimerLabel"));
+            string done = player.Do(LevelTests.PerfectRun.Take(12).Concat(new[] { "wait 1", "show SpeedBreakSuccessLabel", "wait 2", "wait 3", "scene" }).ToArray());
+            Assert.Contains("SpeedBreakSuccessLabel text", done);
+            Assert.Contains("scene GameMenuScene", done);
+            int time = (int)player.Account()["Statistics"]["SpeedBreak1"];
+            Assert.InRange(time, -3000, -100);
+            Assert.Contains("RankingItemPanel0/PlayerScore text \"" + (time / -100f) + " secs\"", player.Do("click RankingsButton", "wait 1", "screen"));
+
+            // The challenge state is cleared: the level plays normally again.
+            Assert.Contains("SpeedBreakPanel (inactive)", player.Do(LevelTests.OpenLevelOne.Concat(new[] { "show SpeedBreakPanel" }).ToArray()));
+        }
+
+        [Fact]
+        public void RefusedHammerFailsASpeedBreakAndPostsNothing()
+        {
+            Player player = InSpeedBreak();
+            string failed = player.Do("wait 3.5", "tap Stone Block/Block", "tap Stone Block/Block", "wait 0.5", "show SpeedBreakFailedLabel", "show SpeedBreakSuccessLabel", "wait 6", "scene");
+            Assert.DoesNotContain("SpeedBreakFailedLabel (inactive)", failed);
+            Assert.Contains("SpeedBreakSuccessLabel (inactive)", failed);
+            Assert.Contains("scene GameMenuScene", failed);
+            Assert.Null(player.Account()["Statistics"]["SpeedBreak1"]);
+        }
+
+        [Fact]
+        public void TutorialStepsCheckThemselves()
+        {
+            Player player = new Player();
+            player.Start();
+            player.Do("click StartGameButton", "wait 1", "click PrologueButton", "click PrologueTutorial", "wait 4", "click NewBlockDialog/CloseButton");
+            string Next(int times) => player.Do(Enumerable.Repeat("click NextButton", times).ToArray());
+            string Repeat(string command, int times) => player.Do(Enumerable.Repeat(command, times).ToArray());
+            Next(4);
+            Assert.Contains("(1 of 5)", player.Do("swipe left", "show Dialog04/TaskDescription"));
+            Assert.Contains("(5 of 5)", Repeat("swipe left", 4) + player.Do("show Dialog04/TaskDescription"));
+            Assert.Contains("Dialog04/CheckboxSprite (inactive) playing CheckboxCompleteAnimation", player.Do("wait 2", "show Dialog04/CheckboxSprite"));
+            Next(2);
+            Repeat("swipe right", 5);
+            Assert.DoesNotContain("(inactive)", player.Do("wait 2", "show Dialog08"));
+            Next(2);
+            Assert.DoesNotContain("(inactive)", player.Do("swipe up", "swipe up", "wait 2", "show Dialog11"));
+            Next(2);
+            Assert.DoesNotContain("(inactive)", player.Do("swipe down", "swipe down", "wait 2", "show Dialog14"));
+            Next(2);
+            Assert.DoesNotContain("(inactive)", player.Do("slide ZoomSlider 1", "slide ZoomSlider 0", "wait 2", "show Dialog17"));
+            Next(3);
+            Assert.DoesNotContain("(inactive)", player.Do("press HammerStatIndicator", "release HammerStatIndicator", "wait 2", "show Dialog21"));
+            Next(1);
+            Assert.DoesNotContain("(inactive)", player.Do("tap Red Block/Block", "wait 1.5", "show Dialog23"));
+            Next(1);
+            string selected = player.Do("tap Blue Block/Block", "tap Red Block/Block", "tap Blue Block/Block", "tap Red Block/Block", "tap Blue Block/Block", "show Dialog24/TaskDescription");
+            Assert.Contains("(5 of 5)", selected);
+            player.Do("wait 2");
+            Next(2);
+
+            // Only the blue block can be attacked; the score panel shows at the end.
+            Assert.Contains("BlockNameLabel (inactive)", player.Do("tapat 20 20", "tap Red Block/Block", "show BlockNameLabel"));
+            Assert.DoesNotContain("(inactive)", player.Do("tap Blue Block/Block", "tap Blue Block/Block", "wait 2.5", "show Dialog28"));
+            string end = player.Do("click NextButton", "show Dialog29", "screen");
+            Assert.Contains("Dialog29/FinishButton", end);
+            Assert.Contains("HammerStatName text \"EMPTY\"", end);
+        }
+    }
+}
