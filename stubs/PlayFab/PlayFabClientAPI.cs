@@ -14,7 +14,7 @@ namespace PlayFab
 {
     public enum PlayFabErrorCode
     {
-        Success, ConnectionError, NotAuthenticated, AccountNotFound, NameNotAvailable, LinkedAccountAlreadyClaimed,
+        ConnectionError, NotAuthenticated, AccountNotFound, NameNotAvailable, LinkedAccountAlreadyClaimed,
         InsufficientFunds, ItemNotFound, InvalidParams, CloudScriptNotFound, InvalidReceipt
     }
 

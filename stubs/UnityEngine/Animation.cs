@@ -13,8 +13,6 @@ namespace UnityEngine
         public float time;
         public string functionName;
         public string stringParameter;
-        public float floatParameter;
-        public int intParameter;
         public Object objectReferenceParameter;
     }
 
@@ -110,9 +108,7 @@ namespace UnityEngine
                 MethodInfo m = b.GetType().GetMethod(e.functionName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                 if (m == null) continue;
                 ParameterInfo[] ps = m.GetParameters();
-                object arg = ps.Length == 0 ? null : ps[0].ParameterType == typeof(string) ? e.stringParameter
-                    : ps[0].ParameterType == typeof(float) ? e.floatParameter : ps[0].ParameterType == typeof(int) ? (object)e.intParameter
-                    : e.objectReferenceParameter;
+                object arg = ps.Length == 0 ? null : ps[0].ParameterType == typeof(string) ? e.stringParameter : (object)e.objectReferenceParameter;
                 Engine.Guard(() => m.Invoke(b, ps.Length == 0 ? new object[0] : new[] { arg }));
             }
         }

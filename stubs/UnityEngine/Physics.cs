@@ -54,47 +54,32 @@ namespace UnityEngine
         }
     }
 
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { Force, VelocityChange }
 
-    [Flags]
-    public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotation = 112, FreezeAll = 126 }
+    public enum RigidbodyConstraints { None }
 
     public class Rigidbody : Component
     {
         public Vector3 velocity;
-        public float mass = 1f;
         public bool isKinematic;
         public RigidbodyConstraints constraints;
 
         public Vector3 position { get => transform.position; set => transform.position = value; }
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            switch (mode)
-            {
-                case ForceMode.Force: velocity += force * (Time.deltaTime / mass); break;
-                case ForceMode.Acceleration: velocity += force * Time.deltaTime; break;
-                case ForceMode.Impulse: velocity += force / mass; break;
-                default: velocity += force; break;
-            }
-        }
+        // A body of mass 1: a force acts over the step, a velocity change at once.
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => velocity += mode == ForceMode.Force ? force * Time.deltaTime : force;
 
         public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f)
         {
             Vector3 from = explosionPosition - new Vector3(0, upwardsModifier, 0);
             Vector3 d = position - from;
             float falloff = 1f - Math.Min(1f, Vector3.Distance(position, explosionPosition) / explosionRadius);
-            AddForce((d.magnitude > 1e-5f ? d.normalized : Vector3.up) * explosionForce * falloff, ForceMode.Impulse);
+            velocity += (d.magnitude > 1e-5f ? d.normalized : Vector3.up) * explosionForce * falloff;
         }
 
         internal void Step(float dt)
         {
-            if (isKinematic) return;
-            Vector3 v = velocity;
-            if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0;
-            if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0;
-            if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0;
-            position += v * dt;
+            if (!isKinematic) position += velocity * dt;
         }
     }
 

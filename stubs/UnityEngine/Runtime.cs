@@ -211,7 +211,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; } = Engine.FixedStep;
-        public static float time => Engine.time;
     }
 
     public class WaitForSeconds

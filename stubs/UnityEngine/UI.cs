@@ -66,17 +66,16 @@ namespace UnityEngine.UI
     public class Slider : Behaviour
     {
         public class SliderEvent : UnityEvent<float> { }
-        public float minValue, maxValue = 1f;
         public SliderEvent onValueChanged = new SliderEvent();
         float current;
 
-        // Clamped to the slider's range; a change fires onValueChanged.
+        // Clamped to the slider's range, 0 to 1; a change fires onValueChanged.
         public float value
         {
             get => current;
             set
             {
-                float v = Mathf.Clamp(value, minValue, maxValue);
+                float v = Mathf.Clamp01(value);
                 if (v == current) return;
                 current = v;
                 onValueChanged.Invoke(v);
