@@ -104,10 +104,10 @@ namespace Host
         }
 
         // A menu panel that a close clip turns off again.
-        public static Animator Panel(string name, Transform parent, params AnimationClip[] clips)
+        public static Animator Panel(string name, Transform parent, params AnimationEvent[] onOpen)
         {
-            GameObject o = Inactive(UI(name, parent, typeof(CanvasGroup), typeof(GameMenuAnimationScript)));
-            return Animator(o, new[] { Clip("OpenAnimation", 0.3f), Clip("CloseAnimation", 0.3f, Event(0.3f, "GameMenuPanelDeactivate")) }.Concat(clips).ToArray());
+            GameObject o = Inactive(UI(name, parent, typeof(GameMenuAnimationScript)));
+            return Animator(o, Clip("OpenAnimation", 0.3f, onOpen), Clip("CloseAnimation", 0.3f, Event(0.3f, "GameMenuPanelDeactivate")));
         }
 
         // A dialog whose close button plays the close clip of its background.
@@ -120,8 +120,6 @@ namespace Host
             background = bg.transform;
             return dialog;
         }
-
-        public static T Add<T>(GameObject o) where T : Component => o.GetComponent<T>() ?? o.AddComponent<T>();
 
         // The loading screen that each scene's LoadLevelManager shows.
         public static void LoadingCanvas(LoadLevelManager llm, Transform parent)

@@ -240,8 +240,7 @@ namespace Host
             gmm.soundFXVolume = Slider("SoundFXVolumeSlider", o, 1f, v => gmm.OptionsSoundFXVolumeChange()).gameObject;
             Button("BackButton", o, gmm.OptionsBackButtonEvent);
 
-            gmm.rankingsMenuAnimator = Panel("RankingsMenuUI", ui);
-            gmm.rankingsMenuAnimator.clips["OpenAnimation"] = Clip("OpenAnimation", 0.3f, Event(0.3f, "LoadFirstRankingData"));
+            gmm.rankingsMenuAnimator = Panel("RankingsMenuUI", ui, Event(0.3f, "LoadFirstRankingData"));
             Transform r = UI("RankingsPanel", gmm.rankingsMenuAnimator.transform).transform;
             gmm.speedBreakButtons = Enumerable.Range(1, 3).Select(n => Button("SpeedBreak" + n + "Button", r, () => gmm.SpeedRunButtonEvent(n)).gameObject).ToArray();
             pfm.rankingsContentPanel = UI("Content", UI("Viewport", UI("RankingsScrollView", r).transform).transform);

@@ -192,14 +192,16 @@ namespace PlayFab
                 return new UpdatePlayerStatisticsResult();
             }, resultCallback, errorCallback);
 
+        static PlayerLeaderboardEntry Entry(Account a, int position, int value) => new PlayerLeaderboardEntry
+        {
+            DisplayName = a.DisplayName, PlayFabId = a.PlayFabId, Position = position, StatValue = value,
+            Profile = new PlayerProfileModel { PlayerId = a.PlayFabId, DisplayName = a.DisplayName, AvatarUrl = a.AvatarUrl }
+        };
+
         // Highest value first, positions from 0.
         static List<PlayerLeaderboardEntry> Board(List<Account> all, string statistic) =>
             all.Where(a => a.Statistics.ContainsKey(statistic)).OrderByDescending(a => a.Statistics[statistic])
-                .Select((a, i) => new PlayerLeaderboardEntry
-                {
-                    DisplayName = a.DisplayName, PlayFabId = a.PlayFabId, Position = i, StatValue = a.Statistics[statistic],
-                    Profile = new PlayerProfileModel { PlayerId = a.PlayFabId, DisplayName = a.DisplayName, AvatarUrl = a.AvatarUrl }
-                }).ToList();
+                .Select((a, i) => Entry(a, i, a.Statistics[statistic])).ToList();
 
         // The boards reset weekly, on Monday at midnight UTC.
         static DateTime NextReset()
@@ -222,13 +224,8 @@ namespace PlayFab
             {
                 List<PlayerLeaderboardEntry> board = Board(all, request.StatisticName);
                 int index = board.FindIndex(e => e.PlayFabId == me.PlayFabId);
-                PlayerLeaderboardEntry mine = index >= 0 ? board[index] : new PlayerLeaderboardEntry
-                {
-                    DisplayName = me.DisplayName, PlayFabId = me.PlayFabId, Position = 0, StatValue = 0,
-                    Profile = new PlayerProfileModel { PlayerId = me.PlayFabId, DisplayName = me.DisplayName, AvatarUrl = me.AvatarUrl }
-                };
                 int count = request.MaxResultsCount ?? 10;
-                List<PlayerLeaderboardEntry> around = index < 0 ? new List<PlayerLeaderboardEntry> { mine }
+                List<PlayerLeaderboardEntry> around = index < 0 ? new List<PlayerLeaderboardEntry> { Entry(me, 0, 0) }
                     : board.Skip(Math.Max(0, Math.Min(index - count / 2, board.Count - count))).Take(count).ToList();
                 return new GetLeaderboardAroundPlayerResult { Leaderboard = around, NextReset = NextReset() };
             }, resultCallback, errorCallback);
