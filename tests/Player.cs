@@ -55,6 +55,7 @@ namespace Tests
             {
                 Console.SetOut(console);
                 Assert.DoesNotContain("Exception:", output.ToString());
+                Assert.DoesNotContain("Warning:", output.ToString());
                 last = output.ToString();
             }
         }
