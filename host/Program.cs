@@ -62,7 +62,7 @@ namespace Host
         }
 
         // Finds an object by the end of its path, inactive ones too; active ones first.
-        public static GameObject Find(string path)
+        static GameObject Find(string path)
         {
             GameObject active = GameObject.Find(path);
             if (active != null) return active;
