@@ -66,16 +66,8 @@ namespace Host
         {
             GameObject active = GameObject.Find(path);
             if (active != null) return active;
-            string[] parts = path.Split('/');
-            foreach (GameObject root in Engine.Roots)
-                foreach (Transform t in Walk(root.transform))
-                {
-                    Transform p = t;
-                    int i = parts.Length - 1;
-                    while (i >= 0 && p != null && p.name == parts[i]) { p = p.parent; i--; }
-                    if (i < 0) return t.gameObject;
-                }
-            return null;
+            return Engine.Roots.SelectMany(r => Walk(r.transform))
+                .FirstOrDefault(t => PathOf(t) == path || PathOf(t).EndsWith("/" + path))?.gameObject;
         }
 
         static IEnumerable<Transform> Walk(Transform t)

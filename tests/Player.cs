@@ -87,15 +87,16 @@ namespace Tests
         }
 
         // The stand-in server's record of this device's account.
-        public JsonNode Account() => JsonNode.Parse(File.ReadAllText(Path.Combine(Server, "server.json"))).AsArray()
-            .First(a => a["Devices"].AsArray().Any(d => (string)d == Device));
+        public JsonNode Account() => Mine(JsonNode.Parse(File.ReadAllText(Path.Combine(Server, "server.json"))).AsArray());
+
+        JsonNode Mine(JsonArray all) => all.First(a => a["Devices"].AsArray().Any(d => (string)d == Device));
 
         // Changes this device's account on the stand-in server, as other players or earlier play would.
         public void Edit(Action<JsonObject> change)
         {
             string file = Path.Combine(Server, "server.json");
             JsonArray all = JsonNode.Parse(File.ReadAllText(file)).AsArray();
-            change(all.First(a => a["Devices"].AsArray().Any(d => (string)d == Device)).AsObject());
+            change(Mine(all).AsObject());
             File.WriteAllText(file, all.ToJsonString());
         }
 
