@@ -28,7 +28,7 @@ namespace Host
             lm.levelDataKey = level == Level.Tutorial ? "PrologueTutorial" : level == Level.One ? "PrologueLevel1" : "PrologueLevel2";
             lm.newBlockDataKey = level == Level.Tutorial ? "BlockContainer01" : level == Level.One ? "BlockContainer02" : "BlockContainer03";
             lm.newHammerDataKey = level == Level.Tutorial ? "HammerContainer01" : level == Level.One ? "HammerContainer02" : "NONE";
-            string[] queue = level == Level.Tutorial ? new[] { "Wooden Hammer" }
+            string[] queue = level == Level.Tutorial ? Enumerable.Repeat("Wooden Hammer", 7).ToArray()
                 : level == Level.One ? new[] { "Wooden Hammer", "Wooden Hammer", "Stone Hammer", "Wooden Hammer", "Stone Hammer" }
                 : new[] { "Wooden Hammer", "Stone Hammer", "Wooden Hammer" };
             lm.hammerLevelList = queue.Select(prefabs.Hammer).ToList();
@@ -243,7 +243,7 @@ namespace Host
                 foreach (string arrow in new[] { "SwipeArrow", "SwipeArrowUp", "SwipeArrowDown" })
                     Animator(UI(arrow, d.transform, typeof(Image)), Clip("ArrowIdle", 0.1f), new AnimationClip { name = "ArrowSwipeAnimation", length = 1f, isLooping = true }, new AnimationClip { name = "ArrowPointAnimation", length = 1f, isLooping = true });
                 if (tasks.Contains(i)) continue;
-                if (i == 29) { Button("FinishButton", d.transform, () => d.SetActive(false)); continue; }
+                if (i == 29) { Button("FinishButton", d.transform, () => { d.SetActive(false); LevelManager.INSTANCE.GAMEPAUSED = false; }); continue; }
                 Button("NextButton", d.transform, () =>
                 {
                     tutorial.ShowNextDialog();

@@ -103,6 +103,16 @@ namespace Host
                 foreach (string line in Screen(c)) yield return line;
         }
 
+        // A tap lands on the active LOCKED panel over a button, and passes through a group that is
+        // hidden or doesn't block raycasts.
+        static bool Reached(Transform t)
+        {
+            if (t.Find("LockedPanel") is Transform locked && locked.gameObject.activeSelf) return false;
+            for (; t != null; t = t.parent)
+                if (t.GetComponent<CanvasGroup>() is CanvasGroup g && (g.alpha == 0f || !g.blocksRaycasts)) return false;
+            return true;
+        }
+
         static T Need<T>(string path) where T : Component
         {
             GameObject o = Find(path);
@@ -141,7 +151,7 @@ namespace Host
                         return string.Empty;
                     case "click":
                         Button b = Need<Button>(arg);
-                        if (!b.gameObject.activeInHierarchy || !b.interactable || !b.enabled) return "not clickable " + arg + "\n";
+                        if (!b.gameObject.activeInHierarchy || !b.interactable || !b.enabled || !Reached(b.transform)) return "not clickable " + arg + "\n";
                         b.onClick.Invoke();
                         Frames(Step);
                         return string.Empty;

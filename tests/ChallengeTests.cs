@@ -8,8 +8,7 @@ namespace Tests
         [Fact]
         public void TimeRushCountsDownUnlocksPlayAndEndsWhenTimeRunsOut()
         {
-            Player player = new Player();
-            player.Start();
+            Player player = Player.WithLevels("\"PrologueLevel1\":2");
             string three = player.Do("click StartGameButton", "wait 1", "click PrologueButton", "click PrologueLevel2", "wait 3", "show TimeRushScreen/CountdownText", "tap Wood Block/Block", "show BlockStatsPanel");
             Assert.Contains("CountdownText text \"3\"", three);
             Assert.Contains("BlockStatsPanel (inactive)", three);
@@ -57,6 +56,7 @@ namespace Tests
             Assert.Contains("RankingItemPanel0/PlayerScore text \"" + (time / -100f) + " secs\"", player.Do("click RankingsButton", "wait 1", "screen"));
 
             // The challenge state is cleared: the level plays normally again.
+            player.Do("click RankingsPanel/BackButton", "wait 1");
             Assert.Contains("SpeedBreakPanel (inactive)", player.Do(LevelTests.OpenLevelOne.Concat(new[] { "show SpeedBreakPanel" }).ToArray()));
         }
 
@@ -72,7 +72,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TutorialStepsCheckThemselves()
+        public void TutorialStepsCheckThemselvesAndItsStarsUnlockLevelOne()
         {
             Player player = new Player();
             player.Start();
@@ -105,9 +105,16 @@ namespace Tests
             // Only the blue block can be attacked; the score panel shows at the end.
             Assert.Contains("BlockNameLabel (inactive)", player.Do("tapat 20 20", "tap Red Block/Block", "show BlockNameLabel"));
             Assert.DoesNotContain("(inactive)", player.Do("tap Blue Block/Block", "tap Blue Block/Block", "wait 2.5", "show Dialog28"));
-            string end = player.Do("click NextButton", "show Dialog29", "screen");
-            Assert.Contains("Dialog29/FinishButton", end);
-            Assert.Contains("HammerStatName text \"EMPTY\"", end);
+            Assert.Contains("Dialog29/FinishButton", player.Do("click NextButton", "screen"));
+
+            // Finish resumes play: the other blocks earn the stars that unlock level 1.
+            string Break(string block) => player.Do("tap " + block, "tap " + block, "wait 1", "tap " + block, "wait 1", "tap " + block, "wait 2");
+            Assert.DoesNotContain("StarScoreMiddle (inactive)", player.Do("click FinishButton") + Break("Red Block/Block") + player.Do("show StarScoreMiddle"));
+            Break("Green Block/Block");
+            string unlocked = player.Do("wait 4", "click ResultsPanelBody/QuitButton", "wait 4", "click StartGameButton", "wait 1", "click PrologueButton",
+                "show PrologueLevel1/LockedPanel", "click PrologueLevel1", "wait 4", "scene");
+            Assert.Contains("PrologueLevel1/LockedPanel (inactive)", unlocked);
+            Assert.Contains("scene PrologueLevel1", unlocked);
         }
     }
 }

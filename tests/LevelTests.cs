@@ -14,10 +14,9 @@ namespace Tests
             "tap Wood Block A/Block", "tap Wood Block A/Block", "wait 1", "tap Wood Block A/Block", "wait 1", "tap Wood Block A/Block", "wait 2",
             "tap Puller Block/Block", "tap Puller Block/Block", "wait 4", "tap Stone Block/Block", "tap Stone Block/Block", "wait 6" };
 
-        static Player InLevelOne(bool offline = false)
+        static Player InLevelOne()
         {
-            Player player = new Player { Offline = offline };
-            player.Start();
+            Player player = Player.WithLevels("\"PrologueTutorial\":2");
             Assert.Contains("[scene] PrologueLevel1", player.Do(OpenLevelOne));
             return player;
         }
@@ -150,7 +149,8 @@ namespace Tests
         [Fact]
         public void NoAdReadyHidesTheEarnCoinsPanel()
         {
-            Player player = InLevelOne(offline: true);
+            Player player = InLevelOne();
+            player.Offline = true;
             Assert.Contains("EarnCoinsPanel (inactive)", player.Do(PerfectRun.Concat(new[] { "show EarnCoinsPanel" }).ToArray()));
         }
 
@@ -190,6 +190,7 @@ namespace Tests
         public void FinishedAdEarnsTheServersRewardAndAFailedOneSaysSo()
         {
             Player player = InLevelOne();
+            Assert.Contains("not clickable EarnCoinButton", player.Do("click EarnCoinButton"));
             player.Do(PerfectRun);
             player.Set("UnityEngine.Advertisements.Advertisement", "nextResult", "Failed");
             Assert.Contains("\"Advertisement Failed\n", player.Do("click EarnCoinButton", "wait 0.5", "show AdvertisementNotice"));
@@ -220,8 +221,7 @@ namespace Tests
         [Fact]
         public void NewBlockDialogClosesWithItsCamera()
         {
-            Player player = new Player();
-            player.Start();
+            Player player = Player.WithLevels("\"PrologueTutorial\":2");
             string level = player.Do(OpenLevelOne.Take(5).Concat(new[] { "show NewBlockDialog/Message", "show ThirdCamera" }).ToArray());
             Assert.Contains("Message text \"NEW BLOCK: Stone Block\"", level);
             Assert.DoesNotContain("(inactive)", level.Split("[scene] PrologueLevel1")[1]);

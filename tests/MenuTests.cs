@@ -126,9 +126,7 @@ namespace Tests
         [Fact]
         public void ProgressShowsStarsAndUnlocksAfterTwoStars()
         {
-            Player player = Started();
-            player.ServerSave("", "", "\"PrologueTutorial\":2");
-            player.Start();
+            Player player = Player.WithLevels("\"PrologueTutorial\":2");
             string progress = player.Do("show PrologueTutorial/StarPanel/Star2", "show PrologueTutorial/StarPanel/Star3", "show StarProgressLabel", "show PercentageLabel", "show PrologueLevel1/LockedPanel");
             Assert.Contains("Star2 sprite GameStarScore", progress);
             Assert.Contains("Star3 sprite GameStarEmpty", progress);
@@ -142,10 +140,23 @@ namespace Tests
         }
 
         [Fact]
+        public void LockedLevelAndEntryDontOpen()
+        {
+            Player player = Started();
+            string level = player.Do("click StartGameButton", "wait 1", "click PrologueButton", "click PrologueLevel1", "wait 4", "scene");
+            Assert.Contains("not clickable PrologueLevel1", level);
+            Assert.Contains("scene GameMenuScene", level);
+            string entry = player.Do("click PrologueSelectPanel/BackButton", "wait 0.5", "click ChapterSelectPanel/BackButton", "wait 1",
+                "click BlockpediaButton", "wait 1", "click BlockContainer01", "wait 0.5", "show BlockpediaDetailsPanel");
+            Assert.Contains("not clickable BlockContainer01", entry);
+            Assert.Contains("BlockpediaDetailsPanel (inactive)", entry);
+        }
+
+        [Fact]
         public void EncyclopediaEntryShowsItsDetailsAndIsMarkedSeen()
         {
             Player player = Started();
-            player.ServerSave("\"BlockContainer01\":1,\"BlockContainer02\":0", "\"HammerContainer01\":0", "");
+            player.ServerSave("\"BlockContainer01\":1,\"BlockContainer02\":0", "\"HammerContainer01\":0", "\"PrologueTutorial\":2");
             player.Start();
             string menu = player.Do("show BlockpediaButton/NewTag", "show BlockContainer02/NewTag", "show BlockContainer02/LockedPanel", "show BlockContainer03/LockedPanel");
             Assert.Contains("BlockpediaButton/NewTag\n", menu);
@@ -227,9 +238,7 @@ namespace Tests
         [Fact]
         public void SpeedBreakChallengeFromTheMenu()
         {
-            Player player = Started();
-            player.ServerSave("", "", "\"PrologueLevel1\":3");
-            player.Start();
+            Player player = Player.WithLevels("\"PrologueLevel1\":3");
             string open = player.Do("click StartGameButton", "wait 1", "click PrologueButton", "show SpeedBreakLabel", "click SpeedBreakPanel(Clone)", "show ChallengeSpeedBreakDialog");
             Assert.Contains("SpeedBreakLabel text \"Challenge Speed Break 1\"", open);
             Assert.DoesNotContain("ChallengeSpeedBreakDialog (inactive)", open);

@@ -104,6 +104,16 @@ namespace Tests
         public void ServerSave(string blocks, string hammers, string levels) =>
             Edit(a => a["Data"]["SAVEDATA"] = "{\"BLOCKPEDIADATA\":{" + blocks + "},\"HAMMERPEDIADATA\":{" + hammers + "},\"PROLOGUEDATA\":{" + levels + "}}");
 
+        // A device whose save, as the login loads it from the server, holds these levels' stars.
+        public static Player WithLevels(string levels)
+        {
+            Player player = new Player();
+            player.Start();
+            player.ServerSave("", "", levels);
+            player.Start();
+            return player;
+        }
+
         public static string Show(string output, string path) =>
             output.Split('\n').LastOrDefault(l => l.Contains(path + " ") || l.EndsWith(path)) ?? string.Empty;
     }
