@@ -86,6 +86,7 @@ namespace Host
             else s.Append(" at " + o.transform.position + " turned " + o.transform.rotation.eulerAngles);
             if (o.GetComponent<Text>() is Text text) s.Append(" text \"" + text.text + "\"");
             if (o.GetComponent<Image>() is Image image && image.sprite != null) s.Append(" sprite " + image.sprite.name);
+            if (o.GetComponent<Image>() is Image tinted && !tinted.color.Equals(Color.white)) s.Append(" color " + tinted.color);
             if (o.GetComponent<Slider>() is Slider slider) s.Append(" value " + slider.value.ToString(CultureInfo.InvariantCulture));
             if (o.GetComponent<InputField>() is InputField input) s.Append(" input \"" + input.text + "\"");
             if (o.GetComponent<Animator>() is Animator animator && animator.currentState != null) s.Append(" playing " + animator.currentState);

@@ -95,7 +95,7 @@ public class GameMenuAnimationScript : MonoBehaviour {
             string time = LevelManager.INSTANCE.speedBreakTimerLabel.text.Replace("<size=35>",string.Empty).Replace("</size>",string.Empty);
             // Multiply it with -100 to make it a whole integer and have the lower scores at the top
             // Since the level is to break completely all blocks fastes time is the least time it took to break
-            int finalResult = (int)(float.Parse(time) * -100);
+            int finalResult = (int)Mathf.Round(float.Parse(time) * -100);
             PLAYFABManager.PostStatisticScore(PlayFabData.SERVERDATA.selectedSpeedBreakLevel, finalResult);
         }
         // The post above reads selectedSpeedBreakLevel, so it must run before these resets. Static

@@ -287,6 +287,9 @@ public class LevelManager : MonoBehaviour {
         if (GAMEOVER) {
             PLAYFABManager.UploadSaveDataPlayFabServer();
         }
+        speedBreakLevel = false;
+        speedBreakStatus = string.Empty;
+        PlayFabData.SERVERDATA.selectedSpeedBreakLevel = string.Empty;
         gameObject.GetComponent<LoadLevelManager>().LoadLevel("GameMenuScene");
     }
     public void RetryCurrentGame() {

@@ -30,34 +30,49 @@ namespace Tests
             Assert.Contains("ResultsPanelBody/QuitButton button", end);
         }
 
+        static readonly string[] BuyChallenge = { "click StartGameButton", "wait 1", "click PrologueButton", "click SpeedBreakPanel(Clone)", "click BringItOnButton", "wait 3" };
+
         static Player InSpeedBreak()
         {
             Player player = new Player();
             player.Start();
             player.ServerSave("", "", "\"PrologueLevel1\":3");
-            player.Edit(a => a["PC"] = 100);
+            player.Edit(a => a["PC"] = 200);
             player.Start();
-            player.Do("click StartGameButton", "wait 1", "click PrologueButton", "click SpeedBreakPanel(Clone)", "click BringItOnButton", "wait 3");
+            player.Do(BuyChallenge);
             return player;
         }
 
         [Fact]
-        public void SpeedBreakTimesTheRunPostsItAndReturnsToTheMenu()
+        public void SpeedBreakTimesTheRunPostsItAndKeepsTheBestTime()
         {
             Player player = InSpeedBreak();
             Assert.Contains("BlockStatsPanel (inactive)", player.Do("show SpeedBreakPanel/CountdownText", "tap Wood Block A/Block", "show BlockStatsPanel"));
             Assert.Contains("CountdownText text \"GO\"", player.Do("wait 3.5", "show SpeedBreakPanel/CountdownText"));
-            Assert.Matches("SpeedBreakTimerLabel text \"[0-9]+\\.<size=35>[0-9]{2}</size>\"", player.Do("show SpeedBreakTimerLabel"));
-            string done = player.Do(LevelTests.PerfectRun.Take(12).Concat(new[] { "wait 1", "show SpeedBreakSuccessLabel", "wait 2", "wait 3", "scene" }).ToArray());
+            string done = player.Do(LevelTests.PerfectRun.Take(12).Concat(new[] { "wait 1", "show SpeedBreakTimerLabel", "show SpeedBreakSuccessLabel", "wait 2", "wait 3", "scene" }).ToArray());
             Assert.Contains("SpeedBreakSuccessLabel text", done);
             Assert.Contains("scene GameMenuScene", done);
             int time = (int)player.Account()["Statistics"]["SpeedBreak1"];
-            Assert.InRange(time, -3000, -100);
+            Assert.Contains("SpeedBreakTimerLabel text \"" + time / -100 + ".<size=35>" + (-time % 100).ToString("00") + "</size>\"", done);
             Assert.Contains("RankingItemPanel0/PlayerScore text \"" + (time / -100f) + " secs\"", player.Do("click RankingsButton", "wait 1", "screen"));
 
-            // The challenge state is cleared: the level plays normally again.
-            player.Do("click RankingsPanel/BackButton", "wait 1");
+            // A slower run keeps the best time; the challenge state is cleared after it.
+            string slower = player.Do(new[] { "click RankingsPanel/BackButton", "wait 1" }.Concat(BuyChallenge).Concat(new[] { "wait 5" }).Concat(LevelTests.PerfectRun.Take(12))
+                .Concat(new[] { "wait 1", "show SpeedBreakSuccessLabel", "wait 5" }).ToArray());
+            Assert.Contains("SpeedBreakSuccessLabel text", slower);
+            Assert.Equal(0, (int)player.Account()["PC"]);
+            Assert.Equal(time, (int)player.Account()["Statistics"]["SpeedBreak1"]);
             Assert.Contains("SpeedBreakPanel (inactive)", player.Do(LevelTests.OpenLevelOne.Concat(new[] { "show SpeedBreakPanel" }).ToArray()));
+        }
+
+        [Fact]
+        public void QuitChallengeLeavesTheNextLevelNormalAndPostsNothing()
+        {
+            Player player = InSpeedBreak();
+            player.Do("wait 3.5", "click PauseButton", "click PausePanel/QuitButton", "wait 4");
+            Assert.Contains("SpeedBreakPanel (inactive)", player.Do(LevelTests.OpenLevelOne.Concat(new[] { "show SpeedBreakPanel" }).ToArray()));
+            Assert.Contains("ResultsPanelBody/QuitButton button", player.Do(LevelTests.PerfectRun.Concat(new[] { "screen" }).ToArray()));
+            Assert.Null(player.Account()["Statistics"]["SpeedBreak1"]);
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -93,7 +94,9 @@ namespace Tests
             string pushed = player.Do("tap Puller Block/Block", "tap Puller Block/Block", "wait 0.5", "show Wood Block A", "show Wood Block B", "show Puller Block");
             Assert.DoesNotContain("Wood Block A at (-2, 0, 0)", pushed);
             Assert.DoesNotContain("Wood Block B at (2, 0, 0)", pushed);
-            Assert.Contains("BlocksContainer/Puller Block at", pushed);
+            // Its rays start inside it and so hit only its neighbours: it moves with them, not faster.
+            float X(string name) => float.Parse(Player.Show(pushed, name).Split('(')[1].Split(',')[0], CultureInfo.InvariantCulture);
+            Assert.Equal(X("Wood Block B") - 2, X("Puller Block"), 2);
             Assert.Contains("no object Puller Block", player.Do("wait 0.6", "show Puller Block"));
         }
 

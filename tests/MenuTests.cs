@@ -137,6 +137,10 @@ namespace Tests
             player.ServerSave("", "", "\"PrologueTutorial\":1");
             player.Start();
             Assert.DoesNotContain("(inactive)", player.Do("show PrologueLevel1/LockedPanel"));
+
+            player.ServerSave("", "", "\"PrologueTutorial\":3,\"PrologueLevel1\":3,\"PrologueLevel2\":3");
+            player.Start();
+            Assert.Contains("CompletionTag color RGBA(0, 1, 0, 1)", player.Do("show CompletionTag"));
         }
 
         [Fact]
@@ -175,6 +179,7 @@ namespace Tests
             string back = player.Do("click BlockpediaDetailsPanel/BackButton", "wait 0.5", "show BlockExplosion(Clone)", "screen");
             Assert.Contains("BlockExplosion(Clone) (inactive)", back);
             Assert.Contains("BlockpediaPanel/BackButton", back);
+            Assert.DoesNotContain("GameMenuPanel/StartGameButton", back);
 
             // Seen in this run: the level no longer shows it as a new block.
             Assert.Contains("NewBlockInterface (inactive)", player.Do("click BlockpediaPanel/BackButton", "wait 1", "click StartGameButton", "wait 1",

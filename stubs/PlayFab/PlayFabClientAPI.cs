@@ -188,7 +188,9 @@ namespace PlayFab
         public static void UpdatePlayerStatistics(UpdatePlayerStatisticsRequest request, Action<UpdatePlayerStatisticsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
             Call((all, me) =>
             {
-                foreach (StatisticUpdate s in request.Statistics) me.Statistics[s.StatisticName] = s.Value;
+                // A statistic keeps the highest value that the player posted.
+                foreach (StatisticUpdate s in request.Statistics)
+                    me.Statistics[s.StatisticName] = me.Statistics.TryGetValue(s.StatisticName, out int best) ? Math.Max(best, s.Value) : s.Value;
                 return new UpdatePlayerStatisticsResult();
             }, resultCallback, errorCallback);
 

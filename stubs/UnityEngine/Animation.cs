@@ -1,6 +1,6 @@
 // Stand-in for the engine's animator (UnityEngine): the clips a scene gives it, played by name or
 // by a flag's transition, calling the events of each clip on the object's scripts. It moves
-// nothing; the clips carry only their length, tag and events.
+// nothing; the clips carry their length, tag, events and the canvas group alphas they hold.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,7 +22,8 @@ namespace UnityEngine
         public bool isLooping;
         public string tag = string.Empty;
         public AnimationEvent[] events = new AnimationEvent[0];
-        // Canvas group alphas the clip sets when it starts, by child path ("" for the object).
+        // Canvas group alphas the clip holds while it is the current one, by child path ("" for the
+        // object).
         public Dictionary<string, float> alphas = new Dictionary<string, float>();
     }
 
@@ -62,13 +63,19 @@ namespace UnityEngine
             if (!clips.TryGetValue(stateName, out AnimationClip clip)) { Debug.LogWarning("Animator.Play: state " + stateName + " not found"); return; }
             if (stateName == state && float.IsNegativeInfinity(normalizedTime)) return;
             state = stateName;
+            Hold(clip);
+            clipTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime * clip.length;
+            lastTime = clipTime - 1e-4f;
+        }
+
+        // Writes the clip's values, as the engine does on each frame that the clip is current.
+        void Hold(AnimationClip clip)
+        {
             foreach (var a in clip.alphas)
             {
                 CanvasGroup group = (a.Key == string.Empty ? transform : transform.Find(a.Key))?.GetComponent<CanvasGroup>();
                 if (group != null) group.alpha = a.Value;
             }
-            clipTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime * clip.length;
-            lastTime = clipTime - 1e-4f;
         }
 
         public void SetBool(string name, bool value)
@@ -84,6 +91,7 @@ namespace UnityEngine
         {
             if (state == null) return;
             AnimationClip clip = clips[state];
+            Hold(clip);
             string playing = state;
             float from = lastTime, to = clipTime + dt * speed;
             if (!clip.isLooping) to = Math.Min(to, clip.length);

@@ -35,12 +35,13 @@ namespace UnityEngine
                 yield return transform.TransformPoint(center + Vector3.Scale(size, new Vector3((i & 1) - 0.5f, ((i >> 1) & 1) - 0.5f, ((i >> 2) & 1) - 0.5f)));
         }
 
-        // The distance along the ray to the box, or a negative number when it is missed.
+        // The distance along the ray to the box, or a negative number when it is missed or the ray
+        // starts inside it.
         internal float Intersect(Ray ray)
         {
             Vector3 o = transform.InverseTransformPoint(ray.origin);
             Vector3 d = transform.InverseTransformPoint(ray.origin + ray.direction) - o;
-            float near = 0f, far = float.MaxValue;
+            float near = float.MinValue, far = float.MaxValue;
             float[] os = { o.x, o.y, o.z }, ds = { d.x, d.y, d.z }, cs = { center.x, center.y, center.z }, ss = { size.x, size.y, size.z };
             for (int i = 0; i < 3; i++)
             {
@@ -50,7 +51,7 @@ namespace UnityEngine
                 near = Math.Max(near, Math.Min(t1, t2));
                 far = Math.Min(far, Math.Max(t1, t2));
             }
-            return near <= far ? near : -1;
+            return near >= 0 && near <= far ? near : -1;
         }
     }
 
