@@ -85,8 +85,11 @@ namespace Host
             if (o.transform is RectTransform rect) { if (rect.sizeDelta != Vector2.zero) s.Append(" size " + rect.sizeDelta); }
             else s.Append(" at " + o.transform.position + " turned " + o.transform.rotation.eulerAngles);
             if (o.GetComponent<Text>() is Text text) s.Append(" text \"" + text.text + "\"");
-            if (o.GetComponent<Image>() is Image image && image.sprite != null) s.Append(" sprite " + image.sprite.name);
-            if (o.GetComponent<Image>() is Image tinted && !tinted.color.Equals(Color.white)) s.Append(" color " + tinted.color);
+            if (o.GetComponent<Image>() is Image image)
+            {
+                if (image.sprite != null) s.Append(" sprite " + image.sprite.name);
+                if (!image.color.Equals(Color.white)) s.Append(" color " + image.color);
+            }
             if (o.GetComponent<Slider>() is Slider slider) s.Append(" value " + slider.value.ToString(CultureInfo.InvariantCulture));
             if (o.GetComponent<InputField>() is InputField input) s.Append(" input \"" + input.text + "\"");
             if (o.GetComponent<Animator>() is Animator animator && animator.currentState != null) s.Append(" playing " + animator.currentState);

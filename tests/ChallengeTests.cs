@@ -57,8 +57,11 @@ namespace Tests
             Assert.Contains("RankingItemPanel0/PlayerScore text \"" + (time / -100f) + " secs\"", player.Do("click RankingsButton", "wait 1", "screen"));
 
             // A slower run keeps the best time; the challenge state is cleared after it.
-            string slower = player.Do(new[] { "click RankingsPanel/BackButton", "wait 1" }.Concat(BuyChallenge).Concat(new[] { "wait 5" }).Concat(LevelTests.PerfectRun.Take(12))
-                .Concat(new[] { "wait 1", "show SpeedBreakSuccessLabel", "wait 5" }).ToArray());
+            player.Do("click RankingsPanel/BackButton", "wait 1");
+            player.Do(BuyChallenge);
+            player.Do("wait 5");
+            player.Do(LevelTests.PerfectRun.Take(12).ToArray());
+            string slower = player.Do("wait 1", "show SpeedBreakSuccessLabel", "wait 5");
             Assert.Contains("SpeedBreakSuccessLabel text", slower);
             Assert.Equal(0, (int)player.Account()["PC"]);
             Assert.Equal(time, (int)player.Account()["Statistics"]["SpeedBreak1"]);
