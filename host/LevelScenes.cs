@@ -203,8 +203,8 @@ namespace Host
         {
             Transform screen = UI("TimeRushScreen", interfaces).transform;
             Countdown(Label("CountdownText", screen), "UpdateCountdownText");
-            GameObject cloud = UI("CloudEffect", screen, typeof(Image));
-            GameObject watch = UI("Stopwatch", screen, typeof(Stopwatch));
+            GameObject cloud = Inactive(UI("CloudEffect", screen, typeof(Image)));
+            GameObject watch = Inactive(UI("Stopwatch", screen, typeof(Stopwatch)));
             Label("TimerText", watch.transform, "30");
             Stopwatch stopwatch = watch.GetComponent<Stopwatch>();
             stopwatch.cloudEffect = cloud;
@@ -247,7 +247,7 @@ namespace Host
                 Button("NextButton", d.transform, () =>
                 {
                     tutorial.ShowNextDialog();
-                    if (step == 21 || step == 23 || step == 26) tutorial.ToggleSelectionOfBlocks(true);
+                    if (step == 21 || step == 23 || step == 26) { tutorial.ToggleSelectionOfBlocks(true); LevelManager.INSTANCE.GAMEPAUSED = false; }
                     if (step == 26) tutorial.ToggleAttackingOfBlocks(true);
                 });
             }

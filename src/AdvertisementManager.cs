@@ -92,6 +92,11 @@ public class AdvertisementManager : MonoBehaviour {
                 GeneratePlayStreamEvent = true
             };
             PlayFabClientAPI.ExecuteCloudScript(request, rewardResult => {
+                // A script that throws or times out answers here with no result: an error as below.
+                if (rewardResult.FunctionResult == null) {
+                    PlayFabData.SERVERDATA.accountOnline = false;
+                    return;
+                }
                 string functionResult = rewardResult.FunctionResult.ToString();
                 // FunctionResult is turned back into JSON text to map its totalStars, multiplier
                 // and premiumCoins fields.

@@ -64,13 +64,13 @@ public class GameMenuAnimationScript : MonoBehaviour {
         // These strings must match the event parameters exactly. The cloud effect shows on the
         // last count before GO.
         if (text == "1") {
-            GameObject.Find("GameInterfaces/TimeRushScreen/CloudEffect").SetActive(true);
+            GameObject.Find("GameInterfaces/TimeRushScreen").transform.Find("CloudEffect").gameObject.SetActive(true);
         }
         else if (text == "GO") {
             // Block selection and attacking both stay locked until the GO frame.
             PlayerControlManager.INSTANCE.blockSelectionEnabled = true;
             PlayerControlManager.INSTANCE.enableAttacking = true;
-            GameObject.Find("GameInterfaces/TimeRushScreen/Stopwatch").SetActive(true);
+            GameObject.Find("GameInterfaces/TimeRushScreen").transform.Find("Stopwatch").gameObject.SetActive(true);
         }
     }
 

@@ -102,10 +102,10 @@ public class LevelManager : MonoBehaviour {
             resultsRetryButton.transform.Find("RetryIndicatorWatch").gameObject.SetActive(true);
         }
         if (newBlockDataKey != "NONE" && SaveManager.SAVEDATA != null) {
-            var blockKeyIndex = SaveManager.SAVEDATA.BLOCKPEDIADATAKEY.IndexOf(newBlockDataKey);
-            // The new-block popup is hidden only when the single key is already stored with value
-            // 1. QuitAndSaveGame also splits this field on commas.
-            if (blockKeyIndex != -1 && SaveManager.SAVEDATA.BLOCKPEDIAVALUE[blockKeyIndex] == 1) {
+            var keys = newBlockDataKey.Split(new char[] {','});
+            // The new-block popup is hidden only when every key, split on commas as QuitAndSaveGame
+            // does, is already stored with value 1.
+            if (Array.TrueForAll(keys, k => SaveManager.SAVEDATA.BLOCKPEDIADATAKEY.IndexOf(k) != -1 && SaveManager.SAVEDATA.BLOCKPEDIAVALUE[SaveManager.SAVEDATA.BLOCKPEDIADATAKEY.IndexOf(k)] == 1)) {
                 GameObject.Find("GameInterfaces/NewBlockInterface").SetActive(false);
             }
         }
@@ -134,7 +134,7 @@ public class LevelManager : MonoBehaviour {
             // Shows seconds with two-digit hundredths: 12.5 becomes "12" and "50", and 3 becomes
             // "3" and "00".
             var s = Math.Round(speedBreakTimer, 2).ToString(System.Globalization.CultureInfo.InvariantCulture).Split(new char[] {'.'});
-            speedBreakTimerLabel.text = s[0] + ".<size=35>" + (s.Length == 2 ? s[1].PadLeft(2, '0') : "00") + "</size>";
+            speedBreakTimerLabel.text = s[0] + ".<size=35>" + (s.Length == 2 ? s[1].PadRight(2, '0') : "00") + "</size>";
         } else if (speedBreakLevel && GAMEOVER && !speedBreakResultsTrigger) {
             // A speed break counts as a success only when every hammer has been used.
             if (hammerLevelList.Count == 0) {

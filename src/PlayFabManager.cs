@@ -455,12 +455,12 @@ public class PLAYFABManager : MonoBehaviour {
 
 		PlayFabClientAPI.ExecuteCloudScript (new ExecuteCloudScriptRequest {
 			FunctionName = "RewardPremiumCoinsForFBLink", GeneratePlayStreamEvent = true
-		}, (Action<ExecuteCloudScriptResult>)null, (Action<PlayFabError>)null, (object)null, (Dictionary<string,string>)null);
-
-
-
+		}, rewardResult => {
 			PlayFabData.SERVERDATA.premiumCoins = PlayFabData.SERVERDATA.premiumCoins + 500;
 			premiumCoinsLabel.text = PlayFabData.SERVERDATA.premiumCoins.ToString ();
+		}, (Action<PlayFabError>)null, (object)null, (Dictionary<string,string>)null);
+
+
 
 			linkFacebookButton.SetActive (false);
 			reward500Label.SetActive (false);
@@ -695,6 +695,7 @@ public class PLAYFABManager : MonoBehaviour {
 
 		profilePanelImage.sprite = profileImageSprite;
 		profileDetailsPanelImage.sprite = profileImageSprite;
+		www.Dispose ();
 
 	}
 
@@ -708,6 +709,7 @@ public class PLAYFABManager : MonoBehaviour {
 		Image profileImage = null;
 
 		Sprite profileImageSprite = Sprite.Create (www.texture, new Rect (0, 0, 100, 100), new Vector2 ());
+		www.Dispose ();
 
 		if (!customPath) {
 			profileImage = rankingsContentPanel.transform.Find (profilePath).GetComponent<Image> ();

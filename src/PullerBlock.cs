@@ -43,7 +43,7 @@ public class PullerBlock : Block {
         BlockStatManager.INSTANCE.UpdateHPBlockStat(this);
         this.GetComponent<AudioSource>().PlayOneShot(base.blockDamageEffect);
 
-        if (blockHealth <= 0) {
+        if (blockHealth <= 0 && !this.startMovingBlocks) {
 			// Hits are block colliders whose parent holds the Rigidbody that gets pushed.
 			RaycastHit[] backwardHits = Physics.RaycastAll (this.transform.position, -this.forceDirection, 3);
 			RaycastHit[] frontHits = Physics.RaycastAll (this.transform.position, this.forceDirection, 3);

@@ -34,6 +34,7 @@ public class Stopwatch : MonoBehaviour {
                 LevelManager.INSTANCE.GAMEOVER = true;
                 LevelManager.INSTANCE.GAMEOVERFLAG = true;
                 PlayerControlManager.INSTANCE.blockSelectionEnabled = false;
+                this.timerDestroyFlag = true;
                 this.StopAndDestroyTimer();
             }
         }

@@ -277,8 +277,9 @@ public class TutorialManager : MonoBehaviour
             {
                 dialogs[currentDialogCount].transform.Find("CheckboxSprite").GetComponent<Animator>().Play("CheckboxCompleteAnimation");
                 LevelManager.INSTANCE.GetComponent<AudioSource>().PlayOneShot(LevelManager.INSTANCE.starScoreSoundEffect,1);
+                LevelManager.INSTANCE.GAMEPAUSED = true;
                 // This is the last swipe task, so the swipe handler is removed and the game stays
-                // paused from here on.
+                // paused for the dialogs that follow.
                 CameraControlManager.INSTANCE.swipeEventDelegate -= DetermineSwipeEvent;
                 Invoke("ShowNextDialog", 1.5f);
             }

@@ -9,23 +9,27 @@ namespace Tests
         public void TimeRushCountsDownUnlocksPlayAndEndsWhenTimeRunsOut()
         {
             Player player = Player.WithLevels("\"PrologueLevel1\":2");
-            string three = player.Do("click StartGameButton", "wait 1", "click PrologueButton", "click PrologueLevel2", "wait 3", "show TimeRushScreen/CountdownText", "tap Wood Block/Block", "show BlockStatsPanel");
+            string three = player.Do("click StartGameButton", "wait 1", "click PrologueButton", "click PrologueLevel2", "wait 3", "show TimeRushScreen/CountdownText", "tap Wood Block/Block", "show BlockStatsPanel", "show CloudEffect", "show Stopwatch");
             Assert.Contains("CountdownText text \"3\"", three);
             Assert.Contains("BlockStatsPanel (inactive)", three);
+            Assert.Contains("CloudEffect (inactive)", three);
+            Assert.Contains("Stopwatch (inactive)", three);
             Assert.Contains("CountdownText text \"2\"", player.Do("wait 1", "show TimeRushScreen/CountdownText"));
             string one = player.Do("wait 1", "show TimeRushScreen/CountdownText", "show CloudEffect", "show TimeRushBanner", "show BannerExplosion(Clone)");
             Assert.Contains("CountdownText text \"1\"", one);
             Assert.Contains("TimeRushBanner (inactive)", one);
+            Assert.DoesNotContain("CloudEffect (inactive)", one);
             Assert.Contains("TimeRushScreen/BannerExplosion(Clone)", one);
             string go = player.Do("wait 1", "show TimeRushScreen/CountdownText", "tap Wood Block/Block", "show BlockStatsPanel", "show TimerText");
             Assert.Contains("CountdownText text \"GO\"", go);
             Assert.DoesNotContain("BlockStatsPanel (inactive)", go);
-            Assert.Contains("TimerText text \"26\"", go);
+            // The stopwatch starts at GO.
+            Assert.Contains("TimerText text \"29\"", go);
 
-            string warning = player.Do("wait 21", "show TimerText", "show Stopwatch");
+            string warning = player.Do("wait 24", "show TimerText", "show Stopwatch");
             Assert.Contains("TimerText text \"5\"", warning);
             Assert.Contains("Stopwatch playing StopwatchWarning", warning);
-            string end = player.Do("wait 8", "show Stopwatch", "screen");
+            string end = player.Do("wait 10", "show Stopwatch", "screen");
             Assert.Contains("no object Stopwatch", end);
             Assert.Contains("ResultsPanelBody/QuitButton button", end);
         }
@@ -48,7 +52,9 @@ namespace Tests
         {
             Player player = InSpeedBreak();
             Assert.Contains("BlockStatsPanel (inactive)", player.Do("show SpeedBreakPanel/CountdownText", "tap Wood Block A/Block", "show BlockStatsPanel"));
-            Assert.Contains("CountdownText text \"GO\"", player.Do("wait 3.5", "show SpeedBreakPanel/CountdownText"));
+            string go = player.Do("wait 3.5", "show SpeedBreakPanel/CountdownText", "show SpeedBreakTimerLabel");
+            Assert.Contains("CountdownText text \"GO\"", go);
+            Assert.Contains("SpeedBreakTimerLabel text \"0.<size=35>70</size>\"", go);
             string done = player.Do(LevelTests.PerfectRun.Take(12).Concat(new[] { "wait 1", "show SpeedBreakTimerLabel", "show SpeedBreakSuccessLabel", "wait 2", "wait 3", "scene" }).ToArray());
             Assert.Contains("SpeedBreakSuccessLabel text", done);
             Assert.Contains("scene GameMenuScene", done);
@@ -108,6 +114,8 @@ namespace Tests
             Assert.DoesNotContain("(inactive)", player.Do("swipe up", "swipe up", "wait 2", "show Dialog11"));
             Next(2);
             Assert.DoesNotContain("(inactive)", player.Do("swipe down", "swipe down", "wait 2", "show Dialog14"));
+            // Play stays paused after the last swipe task: a swipe no longer turns the camera.
+            Assert.DoesNotContain("turned (45, 315", player.Do("swipe left", "wait 2", "show CameraPivot"));
             Next(2);
             Assert.DoesNotContain("(inactive)", player.Do("slide ZoomSlider 1", "slide ZoomSlider 0", "wait 2", "show Dialog17"));
             Next(3);

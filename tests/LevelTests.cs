@@ -91,12 +91,15 @@ namespace Tests
         public void PullerPushesItsNeighboursAndExplodes()
         {
             Player player = InLevelOne();
-            string pushed = player.Do("tap Puller Block/Block", "tap Puller Block/Block", "wait 0.5", "show Wood Block A", "show Wood Block B", "show Puller Block");
+            // A second hit during the countdown pushes nothing again.
+            string pushed = player.Do("tap Puller Block/Block", "tap Puller Block/Block", "wait 0.2", "tap Puller Block/Block", "tap Puller Block/Block", "wait 0.3",
+                "show Wood Block A", "show Wood Block B", "show Puller Block");
             Assert.DoesNotContain("Wood Block A at (-2, 0, 0)", pushed);
             Assert.DoesNotContain("Wood Block B at (2, 0, 0)", pushed);
             // Its rays start inside it and so hit only its neighbours: it moves with them, not faster.
             float X(string name) => float.Parse(Player.Show(pushed, name).Split('(')[1].Split(',')[0], CultureInfo.InvariantCulture);
             Assert.Equal(X("Wood Block B") - 2, X("Puller Block"), 2);
+            Assert.InRange(X("Wood Block B"), 3f, 3.5f);
             Assert.Contains("no object Puller Block", player.Do("wait 0.6", "show Puller Block"));
         }
 

@@ -115,6 +115,7 @@ namespace UnityEngine
         public WWW(string url) { Console.WriteLine("[www] " + url); }
         public bool isDone { get; internal set; }
         public Texture2D texture => new Texture2D(100, 100);
+        public void Dispose() { }
     }
 
     public static class LayerMask
