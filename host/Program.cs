@@ -66,15 +66,7 @@ namespace Host
         {
             GameObject active = GameObject.Find(path);
             if (active != null) return active;
-            return Engine.Roots.SelectMany(r => Walk(r.transform))
-                .FirstOrDefault(t => PathOf(t) == path || PathOf(t).EndsWith("/" + path))?.gameObject;
-        }
-
-        static IEnumerable<Transform> Walk(Transform t)
-        {
-            yield return t;
-            foreach (Transform c in t)
-                foreach (Transform d in Walk(c)) yield return d;
+            return Engine.AllObjects().FirstOrDefault(o => PathOf(o.transform) == path || PathOf(o.transform).EndsWith("/" + path));
         }
 
         static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;

@@ -105,7 +105,7 @@ public class LevelManager : MonoBehaviour {
             var keys = newBlockDataKey.Split(new char[] {','});
             // The new-block popup is hidden only when every key, split on commas as QuitAndSaveGame
             // does, is already stored with value 1.
-            if (Array.TrueForAll(keys, k => SaveManager.SAVEDATA.BLOCKPEDIADATAKEY.IndexOf(k) != -1 && SaveManager.SAVEDATA.BLOCKPEDIAVALUE[SaveManager.SAVEDATA.BLOCKPEDIADATAKEY.IndexOf(k)] == 1)) {
+            if (Array.TrueForAll(keys, k => SaveManager.SAVEDATA.BLOCKPEDIADATAKEY.IndexOf(k) is var i && i != -1 && SaveManager.SAVEDATA.BLOCKPEDIAVALUE[i] == 1)) {
                 GameObject.Find("GameInterfaces/NewBlockInterface").SetActive(false);
             }
         }

@@ -115,7 +115,7 @@ namespace UnityEngine
         static IEnumerable<MonoBehaviour> Live() => behaviours.Where(b => !b.destroyed);
         static bool Runs(MonoBehaviour b) => b.enabled && b.awoken && b.gameObject.activeInHierarchy;
 
-        internal static IEnumerable<GameObject> AllObjects() => roots.ToList().SelectMany(r => r.transform.Walk()).Select(t => t.gameObject);
+        public static IEnumerable<GameObject> AllObjects() => roots.ToList().SelectMany(r => r.transform.Walk()).Select(t => t.gameObject);
 
         internal static void AddRoot(GameObject o)
         {
