@@ -1,18 +1,6 @@
-#define IL2CPP_OPTION_SUPPORT_ARRAY_INITIALIZE_SYMBOL
-#pragma warning disable 0109
-#pragma warning disable 0114
-using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Advertisements;
-using UnityEngine.Analytics;
-using UnityEngine.Events;
-using UnityEngine.Purchasing;
-using UnityEngine.Purchasing.Security;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Il2CppApplication = UnityEngine.Application;
-using Random = UnityEngine.Random;
 /// <summary>
 /// Shows the queued hammers for the level: the current one in its own image and up to five more as
 /// panels stacked under the mask, which slide upward whenever a hammer is used.

@@ -1,17 +1,4 @@
-#define IL2CPP_OPTION_SUPPORT_ARRAY_INITIALIZE_SYMBOL
-#pragma warning disable 0109
-#pragma warning disable 0114
-using System;
 using UnityEngine;
-using UnityEngine.Advertisements;
-using UnityEngine.Analytics;
-using UnityEngine.Events;
-using UnityEngine.Purchasing;
-using UnityEngine.Purchasing.Security;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
-using Il2CppApplication = UnityEngine.Application;
-using Random = UnityEngine.Random;
 /// <summary>
 /// Lets the player tap the block model in the encyclopedia view to play that block's explosion over
 /// it.

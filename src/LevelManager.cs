@@ -1,19 +1,9 @@
-#define IL2CPP_OPTION_SUPPORT_ARRAY_INITIALIZE_SYMBOL
-#pragma warning disable 0109
-#pragma warning disable 0114
 using System;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using UnityEngine.Advertisements;
-using UnityEngine.Analytics;
-using UnityEngine.Events;
-using UnityEngine.Purchasing;
-using UnityEngine.Purchasing.Security;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Il2CppApplication = UnityEngine.Application;
-using Random = UnityEngine.Random;
 /// <summary>
 /// Runs a level: counts blocks, fills the star bar, ends the game, handles timed speed break runs,
 /// and writes progress to the save.

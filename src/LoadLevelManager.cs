@@ -1,18 +1,8 @@
-#define IL2CPP_OPTION_SUPPORT_ARRAY_INITIALIZE_SYMBOL
-#pragma warning disable 0109
-#pragma warning disable 0114
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Advertisements;
-using UnityEngine.Analytics;
-using UnityEngine.Events;
-using UnityEngine.Purchasing;
-using UnityEngine.Purchasing.Security;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Il2CppApplication = UnityEngine.Application;
 using Random = UnityEngine.Random;
 /// <summary>
 /// Shows the loading screen while a scene loads. On first start it also loads the local save and

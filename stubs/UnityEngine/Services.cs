@@ -64,18 +64,6 @@ namespace UnityEngine.Advertisements
     }
 }
 
-namespace UnityEngine.Analytics
-{
-    // src/ only names this namespace in a using; one type makes it exist.
-    public static class Analytics { }
-}
-
-namespace UnityEngine.Purchasing.Security
-{
-    // src/ only names this namespace in a using; one type makes it exist.
-    public class IAPSecurityException : Exception { }
-}
-
 namespace UnityEngine.Purchasing
 {
     public enum AppStore { GooglePlay }
