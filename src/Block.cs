@@ -44,7 +44,7 @@ public class Block : MonoBehaviour {
         this.GetComponent<Renderer>().material.SetFloat("_OutlineWidth", 0.12f);
         // The outline copy takes this block's mesh and rotation and lives under the parent, so
         // RemoveHighlightColor must destroy it.
-        this.currentBlockMeshEffect = (GameObject)Instantiate(this.blockSelectMeshEffect, this.transform.parent);
+        this.currentBlockMeshEffect = Instantiate(this.blockSelectMeshEffect, this.transform.parent);
         this.currentBlockMeshEffect.GetComponent<MeshFilter>().mesh = this.GetComponent<MeshFilter>().mesh;
         this.currentBlockMeshEffect.transform.rotation = this.transform.rotation;
         this.isSelected = true;
@@ -87,11 +87,11 @@ public class Block : MonoBehaviour {
 
         if (LevelManager.INSTANCE.useLowMeshExplosions)
         {
-            blockExplosionObject = (GameObject)Instantiate(this.lowMeshBlockExplosion);
+            blockExplosionObject = Instantiate(this.lowMeshBlockExplosion);
         }
         else
         {
-            blockExplosionObject = (GameObject)Instantiate(this.blockExplosion);
+            blockExplosionObject = Instantiate(this.blockExplosion);
         }
         
         blockExplosionObject.transform.position = this.transform.position;
@@ -162,7 +162,7 @@ public class Block : MonoBehaviour {
         }
         // A hammer not in a non-empty rule list spawns a barrier and makes the block unattackable.
         if (addBarrier && this.blockRules.Length != 0) {
-            GameObject barrierObject = (GameObject)Instantiate(this.blockBarrier, this.transform);
+            GameObject barrierObject = Instantiate(this.blockBarrier, this.transform);
             // The barrier is tilted 40 degrees from the camera pitch and follows the camera yaw.
             barrierObject.transform.rotation = Quaternion.Euler(CameraControlManager.INSTANCE.cameraHandler.rotation.eulerAngles.x -40, CameraControlManager.INSTANCE.cameraHandler.rotation.eulerAngles.y, 0f);
             this.canBeAttacked = false;

@@ -59,7 +59,7 @@ public class BlockExplosion : MonoBehaviour {
                     randomX = Random.Range(-(Screen.width * 0.07f), Screen.width * 0.07f);
                     randomY = Random.Range(-(Screen.height * 0.07f), Screen.height * 0.07f);
                     miniStarPositionOffset = new Vector2(randomX, randomY);
-                    minstar = (GameObject)Instantiate(this.miniStar, this.miniStarContainer.transform);
+                    minstar = Instantiate(this.miniStar, this.miniStarContainer.transform);
                     // Assigning to a Vector2 drops the screen-depth z of the sum.
                     minstar.GetComponent<RectTransform>().anchoredPosition = originalPosition + miniStarPositionOffset;
                     resizeValue = Screen.height * 0.05f;

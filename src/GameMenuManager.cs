@@ -96,7 +96,7 @@ public class GameMenuManager : MonoBehaviour {
 
 		//Load the required window depending on the taked blockIndex
 		gameMenuAnimator.gameObject.GetComponent<CanvasGroup> ().alpha = 0f;
-		gameMenuAnimator.gameObject.GetComponent<CanvasGroup> ().blocksRaycasts = false;;
+		gameMenuAnimator.gameObject.GetComponent<CanvasGroup> ().blocksRaycasts = false;
 
 		blockModel.GetComponent<MeshFilter> ().mesh = blocksCollection [blockIndex - 1].GetComponentInChildren<MeshFilter> ().sharedMesh;
 		blockModel.GetComponent<MeshRenderer> ().material = blocksCollection [blockIndex - 1].GetComponentInChildren<MeshRenderer> ().sharedMaterial;
@@ -144,7 +144,7 @@ public class GameMenuManager : MonoBehaviour {
 	public void BlockpediaDetailsBackButtonEvent() {
 		//Open blockpediaPanel
 		gameMenuAnimator.gameObject.GetComponent<CanvasGroup> ().alpha = 1f ;
-		gameMenuAnimator.gameObject.GetComponent<CanvasGroup> ().blocksRaycasts = true;;
+		gameMenuAnimator.gameObject.GetComponent<CanvasGroup> ().blocksRaycasts = true;
 
 		blockpediaMenuAnimator.Play ("BlockpediaFadeInAnimation");
 		blockpediaDetailsAnimator.gameObject.SetActive (false);
@@ -175,7 +175,7 @@ public class GameMenuManager : MonoBehaviour {
 
 		//Load the required window depending on the taked hammerIndex
 		gameMenuAnimator.gameObject.GetComponent<CanvasGroup> ().alpha = 0f;
-		gameMenuAnimator.gameObject.GetComponent<CanvasGroup> ().blocksRaycasts = false;;
+		gameMenuAnimator.gameObject.GetComponent<CanvasGroup> ().blocksRaycasts = false;
 
 		hammerModel.GetComponent<MeshFilter> ().mesh = hammerCollection [hammerIndex - 1].GetComponentInChildren<MeshFilter> ().sharedMesh;
 		hammerModel.GetComponent<MeshRenderer> ().material = hammerCollection [hammerIndex - 1].GetComponentInChildren<MeshRenderer> ().sharedMaterial;
@@ -212,7 +212,7 @@ public class GameMenuManager : MonoBehaviour {
 	public void HammerpediaDetailsBackButtonEvent() {
 		//Open hammerpediaPanel
 		gameMenuAnimator.gameObject.GetComponent<CanvasGroup> ().alpha = 1f ;
-		gameMenuAnimator.gameObject.GetComponent<CanvasGroup> ().blocksRaycasts = true;;
+		gameMenuAnimator.gameObject.GetComponent<CanvasGroup> ().blocksRaycasts = true;
 
 		hammerpediaMenuAnimator.Play ("HammerpediaFadeInAnimation");
 		hammerpediaDetailsAnimator.gameObject.SetActive (false);

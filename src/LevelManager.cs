@@ -142,7 +142,7 @@ public class LevelManager : MonoBehaviour {
         ++currentStarCount;
         // The bar is 160 wide when full: 30 of 60 stars gives 80. Zero blocks makes the divisor
         // zero.
-        var scoreLength = (int)(((float)currentStarCount / (float)onGameTotalStars) * 160f);
+        var scoreLength = (int)(((float)currentStarCount / onGameTotalStars) * 160f);
         scoreBar.sizeDelta = new Vector2(scoreLength, 60);
         if (!scoreBar.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsTag("Pulsate")) {
             scoreBar.GetComponent<Animator>().Play("ScoreBarGlowPulsate");

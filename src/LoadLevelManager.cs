@@ -40,7 +40,7 @@ public class LoadLevelManager : MonoBehaviour {
         }
         if (gameInitialLoading) {
             loadingDescription.text = "Fetching valuable HammerBlocks Treasures...";
-            var playFabData = new PlayFabData();
+            new PlayFabData();
             PLAYFABManager.PlayfabLoginAndroid();
             // Waits in half-second steps until the login request returns, successful or not.
             while (!PLAYFABManager.IsAndroidLoginRequestDone()) {

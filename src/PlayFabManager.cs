@@ -93,7 +93,7 @@ public class PLAYFABManager : MonoBehaviour {
 			CreateAccount = true,
 			TitleId = "YOUR_TITLE_ID"
 		};
-		PlayFabClientAPI.LoginWithAndroidDeviceID(request, OnAndroidLoginCompleted, OnAndroidLoginFailed, (object)null, (Dictionary<string,string>)null);
+		PlayFabClientAPI.LoginWithAndroidDeviceID(request, OnAndroidLoginCompleted, OnAndroidLoginFailed);
 	}
 
 	public static bool IsAndroidLoginRequestDone()
@@ -113,7 +113,7 @@ public class PLAYFABManager : MonoBehaviour {
 
 			PlayFabClientAPI.UpdateUserTitleDisplayName (new UpdateUserTitleDisplayNameRequest {
 				DisplayName = androidPlayerName
-			}, (Action<UpdateUserTitleDisplayNameResult>)null, (Action<PlayFabError>)null, (object)null, (Dictionary<string,string>)null);
+			}, null, null);
 		}
 
 		PlayFabData.SERVERDATA.playFabID = result.PlayFabId;
@@ -207,7 +207,7 @@ public class PLAYFABManager : MonoBehaviour {
 						GetUserInventory = true
 					}
 				};
-				PlayFabClientAPI.GetPlayerCombinedInfo (request, new Action<GetPlayerCombinedInfoResult> (OnGetPlayerDataSuccess), new Action<PlayFabError> (OnGetPlayerDataFailed), (object)null, null);
+				PlayFabClientAPI.GetPlayerCombinedInfo (request, OnGetPlayerDataSuccess, OnGetPlayerDataFailed);
 			} else {
 
 				LoadLevelManager llmInstance = GameObject.Find ("GameMenuManager").GetComponent<LoadLevelManager> ();
@@ -321,9 +321,9 @@ public class PLAYFABManager : MonoBehaviour {
 					Data = new Dictionary<string, string> {
 						{ "SAVEDATA", saveDataRaw }
 					}
-				},(Action<UpdateUserDataResult>)null, new Action<PlayFabError> ( (error) => {
+				}, null, error => {
 					PlayFabData.SERVERDATA.accountOnline = false;
-				}),(object)null, (Dictionary<string,string>)null);
+				});
 			}
 
 
@@ -384,7 +384,7 @@ public class PLAYFABManager : MonoBehaviour {
 					var request = new UpdateUserTitleDisplayNameRequest {
 						DisplayName = changeNameInput.text
 					};
-					PlayFabClientAPI.UpdateUserTitleDisplayName (request, new Action<UpdateUserTitleDisplayNameResult> (ChangeDisplayNameSuccess), new Action<PlayFabError> (ChangeDisplayNameFailed), (object)null, (Dictionary<string,string>)null);
+					PlayFabClientAPI.UpdateUserTitleDisplayName (request, ChangeDisplayNameSuccess, ChangeDisplayNameFailed);
 					changeNameButton.interactable = false;
 
 				} else {
@@ -407,7 +407,7 @@ public class PLAYFABManager : MonoBehaviour {
 
 		PlayFabClientAPI.ExecuteCloudScript (new ExecuteCloudScriptRequest {
 			FunctionName = "DeductPremiumCoinsChangeName", GeneratePlayStreamEvent = true
-		}, (Action<ExecuteCloudScriptResult>)null, (Action<PlayFabError>)null, (object)null, (Dictionary<string,string>)null);
+		}, null, null);
 
 
 			if (!PlayFabData.SERVERDATA.nameChanged) {
@@ -443,7 +443,7 @@ public class PLAYFABManager : MonoBehaviour {
 			var request = new LinkFacebookAccountRequest {
 					AccessToken = AccessToken.CurrentAccessToken.TokenString
 				};
-				PlayFabClientAPI.LinkFacebookAccount (request, new Action<LinkFacebookAccountResult> (OnSuccessfulFacebookLink), new Action<PlayFabError> (OnFailedFacebookLink), (object)null, (Dictionary<string,string>)null);
+				PlayFabClientAPI.LinkFacebookAccount (request, OnSuccessfulFacebookLink, OnFailedFacebookLink);
 
 		} else {
 			linkFacebookButton.GetComponent<Button> ().interactable = true;
@@ -458,7 +458,7 @@ public class PLAYFABManager : MonoBehaviour {
 		}, rewardResult => {
 			PlayFabData.SERVERDATA.premiumCoins = PlayFabData.SERVERDATA.premiumCoins + 500;
 			premiumCoinsLabel.text = PlayFabData.SERVERDATA.premiumCoins.ToString ();
-		}, (Action<PlayFabError>)null, (object)null, (Dictionary<string,string>)null);
+		}, null);
 
 
 
@@ -485,7 +485,7 @@ public class PLAYFABManager : MonoBehaviour {
 	public void PlayfabLoginFacebookRecoverAccount() {
 
 			var request = new LoginWithFacebookRequest { AccessToken = AccessToken.CurrentAccessToken.TokenString, TitleId = "YOUR_TITLE_ID" };
-			PlayFabClientAPI.LoginWithFacebook(request, new Action<LoginResult>(OnFacebookLoginRecoverSuccess), new Action<PlayFabError>(OnFacebookLoginRecoverFailed), (object)null, (Dictionary<string,string>)null);
+			PlayFabClientAPI.LoginWithFacebook(request, OnFacebookLoginRecoverSuccess, OnFacebookLoginRecoverFailed);
 			proceedLinkButton.interactable = false;
 			reLinkFacebookReloadIcon.SetActive (true);
 
@@ -497,15 +497,15 @@ public class PLAYFABManager : MonoBehaviour {
 			ForceLink = true
 		};
 
-		PlayFabClientAPI.LinkAndroidDeviceID(linkRequest, new Action<LinkAndroidDeviceIDResult>((LinkAndroidDeviceIDResult linkResult) =>
+		PlayFabClientAPI.LinkAndroidDeviceID(linkRequest, linkResult =>
 		{
 
 			LoadLevelManager llmInstance = GameObject.Find ("GameMenuManager").GetComponent<LoadLevelManager> ();
 			llmInstance.gameInitialLoading = true;
 			llmInstance.LoadLevel ("GameMenuScene");
 
-		}),
-			new Action<PlayFabError>((PlayFabError linkError) =>
+		},
+			linkError =>
 			{
 
 				proceedLinkButton.interactable = true;
@@ -513,7 +513,7 @@ public class PLAYFABManager : MonoBehaviour {
 				errorDescription.text = "Error Code : " + linkError.Error + "\n" + linkError.GenerateErrorReport();
 				errorDialog.SetActive (true);
 
-			}), null);
+			});
 	}
 	private void OnFacebookLoginRecoverFailed(PlayFabError error) {
 		proceedLinkButton.interactable = true;
@@ -533,7 +533,7 @@ public class PLAYFABManager : MonoBehaviour {
 				}
 			}
 		};
-		PlayFabClientAPI.UpdatePlayerStatistics (request, (Action<UpdatePlayerStatisticsResult>)null, (Action<PlayFabError>)null, (object)null, (Dictionary<string,string>)null);
+		PlayFabClientAPI.UpdatePlayerStatistics (request, null, null);
 	}
 
 	// Get Ranking Leader Board Data
@@ -548,7 +548,7 @@ public class PLAYFABManager : MonoBehaviour {
 				ShowDisplayName = true
 			}
 		};
-		PlayFabClientAPI.GetLeaderboard (request, new Action<GetLeaderboardResult> (LeaderBoardRequestSuccess), new Action<PlayFabError> (LeaderBoardRequestFailed), (object)null, (Dictionary<string,string>)null);
+		PlayFabClientAPI.GetLeaderboard (request, LeaderBoardRequestSuccess, LeaderBoardRequestFailed);
 		loadingRankingPanel.SetActive (true);
 		currentFetchedLeaderboard = leaderboardName;
 		isRankingLoading = true;
@@ -587,7 +587,7 @@ public class PLAYFABManager : MonoBehaviour {
 			}
 
 			// Fix position of Instantiated Panel
-			rankingPanel.GetComponent<RectTransform> ().anchoredPosition = new Vector2 (0f, (float)offset);
+			rankingPanel.GetComponent<RectTransform> ().anchoredPosition = new Vector2 (0f, offset);
 			offset += -110;
 		}
 
@@ -615,7 +615,7 @@ public class PLAYFABManager : MonoBehaviour {
 					ShowDisplayName = true
 				}
 			};
-			PlayFabClientAPI.GetLeaderboardAroundPlayer (request, new Action<GetLeaderboardAroundPlayerResult>((rankingResult) => {
+			PlayFabClientAPI.GetLeaderboardAroundPlayer (request, rankingResult => {
 
 				playerOwnRankingPanel.SetActive (true);
 
@@ -636,10 +636,10 @@ public class PLAYFABManager : MonoBehaviour {
 					playerUnrankedLabel.SetActive (true);
 					playerOwnRankingContainer.SetActive (false);
 				}
-			}), new Action<PlayFabError>((PlayFabError error) => {
+			}, error => {
 				errorDescription.text = "Error Code : " + error.Error + "\n" + error.GenerateErrorReport();
 				errorDialog.SetActive (true);
-			}), (object)null, (Dictionary<string,string>)null);
+			});
 		} else {
 			playerOwnRankingPanel.SetActive (false);
 		}
@@ -673,7 +673,7 @@ public class PLAYFABManager : MonoBehaviour {
 					if (!string.IsNullOrEmpty (profilePicUrl)) {
 						PlayFabClientAPI.UpdateAvatarUrl (new UpdateAvatarUrlRequest {
 							ImageUrl = profilePicUrl
-						}, (Action<UpdateAvatarUrlResult>)null, null, (object)null, (Dictionary<string,string>)null);
+						}, null, null);
 					}
 				}
 			});

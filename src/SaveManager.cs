@@ -189,7 +189,7 @@ public class SaveManager : MonoBehaviour
         progressPanel.transform.Find("StarProgressLabel").GetComponent<Text>().text = unlockedStars + " / " + totalStars;
 
         // Initialize completion percentage.
-        string percent = ((int)(((float)unlockedStars / (float)totalStars) * 100f)).ToString() + "%";
+        string percent = ((int)(((float)unlockedStars / totalStars) * 100f)).ToString() + "%";
         progressPanel.transform.Find("CompletionTag/PercentageLabel").GetComponent<Text>().text = percent;
 
         if (percent == "100%")
