@@ -51,14 +51,10 @@ public class HammerManager : MonoBehaviour {
         // Each child eases toward its captured position plus 100 units up, one slot higher. Index
         // i assumes the child order and count match the captured list.
         if (savedPanelStartingPos.Count > 0) {
-            {
-                var i = 0;
-                while (i < hammerAreaMask.transform.childCount) {
-                    var child = hammerAreaMask.transform.GetChild(i);
-                    var currPos = child.GetComponent<RectTransform>().anchoredPosition;
-                    child.GetComponent<RectTransform>().anchoredPosition = Vector2.Lerp(currPos, savedPanelStartingPos[i] + new Vector2(0, 100), Time.deltaTime * 5);
-                    ++i;
-                }
+            for (var i = 0; i < hammerAreaMask.transform.childCount; ++i) {
+                var child = hammerAreaMask.transform.GetChild(i);
+                var currPos = child.GetComponent<RectTransform>().anchoredPosition;
+                child.GetComponent<RectTransform>().anchoredPosition = Vector2.Lerp(currPos, savedPanelStartingPos[i] + new Vector2(0, 100), Time.deltaTime * 5);
             }
         }
     }
@@ -72,15 +68,13 @@ public class HammerManager : MonoBehaviour {
             // Never more than five preview panels: a list of 6 or more gives slots 1 to 5,
             // otherwise all but the current one.
             var iterationCount = hammerList.Count >= 6 ? 5 : hammerList.Count - 1;
-            var i = 1;
-            while (i <= iterationCount) {
+            for (var i = 1; i <= iterationCount; ++i) {
                 var panelCopy = Instantiate(hammerPanelImage, hammerAreaMask.transform);
                 var panelCopyPos = panelCopy.GetComponent<RectTransform>().anchoredPosition;
                 // Panels are spaced 100 units apart from y = -50: slot 1 at -50, slot 2 at -150,
                 // slot 5 at -450.
                 panelCopy.GetComponent<RectTransform>().anchoredPosition = new Vector2(panelCopyPos.x, -50 + (-100 * (i - 1)));
                 panelCopy.GetComponent<Image>().sprite = GetHammerImage(hammerList[i].GetComponentInChildren<Hammer>().hammerName);
-                ++i;
             }
         }
     }
@@ -95,28 +89,24 @@ public class HammerManager : MonoBehaviour {
 
             // Up to three icons sit on one centered row at y 0 and scale 0.3. With more, the first
             // three go in a top row at y 12 and the rest at y -14.
-            var hammerPanelPosY = 0;
+            var blockIconPosY = 0;
             var middlePositionOffsetX = 10;
             if (hammer.blockRules.Length > 3) {
-                hammerPanelPosY = 12;
+                blockIconPosY = 12;
             }
-            {
-                var i = 0;
-                while (i < hammer.blockRules.Length) {
-                    var hammerPanel = Instantiate(blockIconPrefab, blocksIconPanel.transform);
-                    if (hammer.blockRules.Length <= 3) {
-                        hammerPanel.GetComponent<RectTransform>().localScale = new Vector2(0.3f, 0.3f);
-                    }
-                    hammerPanel.GetComponent<Image>().sprite = GetBlockIconImage(hammer.blockRules[i]);
-                    hammerPanel.GetComponent<RectTransform>().anchoredPosition = new Vector2(middlePositionOffsetX, hammerPanelPosY);
-                    // Icons step 28 units right from x 10: 10, 38, 66. After the third the row
-                    // restarts at x 10.
-                    middlePositionOffsetX += 28;
-                    if (i == 2) {
-                        hammerPanelPosY = -14;
-                        middlePositionOffsetX = 10;
-                    }
-                    ++i;
+            for (var i = 0; i < hammer.blockRules.Length; ++i) {
+                var blockIcon = Instantiate(blockIconPrefab, blocksIconPanel.transform);
+                if (hammer.blockRules.Length <= 3) {
+                    blockIcon.GetComponent<RectTransform>().localScale = new Vector2(0.3f, 0.3f);
+                }
+                blockIcon.GetComponent<Image>().sprite = GetBlockIconImage(hammer.blockRules[i]);
+                blockIcon.GetComponent<RectTransform>().anchoredPosition = new Vector2(middlePositionOffsetX, blockIconPosY);
+                // Icons step 28 units right from x 10: 10, 38, 66. After the third the row
+                // restarts at x 10.
+                middlePositionOffsetX += 28;
+                if (i == 2) {
+                    blockIconPosY = -14;
+                    middlePositionOffsetX = 10;
                 }
             }
         } else {

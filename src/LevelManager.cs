@@ -228,27 +228,19 @@ public class LevelManager : MonoBehaviour {
     public void QuitAndSaveGame() {
         if (newBlockDataKey != "NONE") {
             var keys = newBlockDataKey.Split(new char[] {','});
-            {
-                var i = 0;
-                while (i < keys.Length) {
-                    if (SaveManager.SAVEDATA.BLOCKPEDIADATAKEY.IndexOf(keys[i]) == -1) {
-                        SaveManager.SAVEDATA.BLOCKPEDIADATAKEY.Add(keys[i]);
-                        SaveManager.SAVEDATA.BLOCKPEDIAVALUE.Add(0);
-                    }
-                    ++i;
+            for (var i = 0; i < keys.Length; ++i) {
+                if (SaveManager.SAVEDATA.BLOCKPEDIADATAKEY.IndexOf(keys[i]) == -1) {
+                    SaveManager.SAVEDATA.BLOCKPEDIADATAKEY.Add(keys[i]);
+                    SaveManager.SAVEDATA.BLOCKPEDIAVALUE.Add(0);
                 }
             }
         }
         if (newHammerDataKey != "NONE") {
             var keys = newHammerDataKey.Split(new char[] {','});
-            {
-                var i = 0;
-                while (i < keys.Length) {
-                    if (SaveManager.SAVEDATA.HAMMERPEDIADATAKEY.IndexOf(keys[i]) == -1) {
-                        SaveManager.SAVEDATA.HAMMERPEDIADATAKEY.Add(keys[i]);
-                        SaveManager.SAVEDATA.HAMMERPEDIAVALUE.Add(0);
-                    }
-                    ++i;
+            for (var i = 0; i < keys.Length; ++i) {
+                if (SaveManager.SAVEDATA.HAMMERPEDIADATAKEY.IndexOf(keys[i]) == -1) {
+                    SaveManager.SAVEDATA.HAMMERPEDIADATAKEY.Add(keys[i]);
+                    SaveManager.SAVEDATA.HAMMERPEDIAVALUE.Add(0);
                 }
             }
         }
