@@ -43,7 +43,7 @@ public class BlockExplosion : MonoBehaviour {
                 this.showMiniStarTimer += Time.deltaTime;
             }
             else {
-                GameObject minstar;
+                GameObject spawnedMiniStar;
                 int miniStarCount = 1;
                 Vector3 miniStarPositionOffset;
                 Vector3 originalPosition;
@@ -59,11 +59,11 @@ public class BlockExplosion : MonoBehaviour {
                     randomX = Random.Range(-(Screen.width * 0.07f), Screen.width * 0.07f);
                     randomY = Random.Range(-(Screen.height * 0.07f), Screen.height * 0.07f);
                     miniStarPositionOffset = new Vector2(randomX, randomY);
-                    minstar = Instantiate(this.miniStar, this.miniStarContainer.transform);
+                    spawnedMiniStar = Instantiate(this.miniStar, this.miniStarContainer.transform);
                     // Assigning to a Vector2 drops the screen-depth z of the sum.
-                    minstar.GetComponent<RectTransform>().anchoredPosition = originalPosition + miniStarPositionOffset;
+                    spawnedMiniStar.GetComponent<RectTransform>().anchoredPosition = originalPosition + miniStarPositionOffset;
                     resizeValue = Screen.height * 0.05f;
-                    minstar.GetComponent<RectTransform>().sizeDelta = new Vector2(resizeValue, resizeValue);
+                    spawnedMiniStar.GetComponent<RectTransform>().sizeDelta = new Vector2(resizeValue, resizeValue);
                     // At most 20 stars spawn, however many fragments there are.
                     if (miniStarCount >= 20) {
                         break;

@@ -80,17 +80,17 @@ public class CameraControlManager : MonoBehaviour {
 					// than minSwipeDistance does not count as a swipe.
 					if (enableSwipe == true && isSwipe == true && swipeDistance > minSwipeDistance) {
 						Vector2 currentSwipe = firstTouch.position - swipeStartPos;
-						Vector2 temp = Vector2.zero;
+						Vector2 swipeDirection = Vector2.zero;
 
 						//Check whether the swipe is mostly horizontal or vertical
 						if (Mathf.Abs (currentSwipe.x) > Mathf.Abs (currentSwipe.y)) {
-							temp = Vector2.right * Mathf.Sign (currentSwipe.x);
+							swipeDirection = Vector2.right * Mathf.Sign (currentSwipe.x);
 						} else {
-							temp = Vector2.up * Mathf.Sign (currentSwipe.y);
+							swipeDirection = Vector2.up * Mathf.Sign (currentSwipe.y);
 						}
 
-						if (temp.x != 0) {
-							if (temp.x > 0) {
+						if (swipeDirection.x != 0) {
+							if (swipeDirection.x > 0) {
 								currentRotationLeftRight++;
 								// Wraps from the last yaw step back to the first, so stepping
 								// right past -45 returns to 0.
@@ -113,8 +113,8 @@ public class CameraControlManager : MonoBehaviour {
 							}
 						}
 
-						if (temp.y != 0) {
-							if (temp.y > 0) {
+						if (swipeDirection.y != 0) {
+							if (swipeDirection.y > 0) {
 								// Pitch is clamped rather than wrapped; at the end the listener is
 								// still told, with the unchanged angle.
 								if (currentRotationUpDown < rotationUpDownValues.Length - 1) {

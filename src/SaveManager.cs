@@ -95,7 +95,7 @@ public class SaveManager : MonoBehaviour
         // Load Blockpedia Entries.
         GameObject blockContent = GameObject.Find("BlockpediaPanel/BlockpediaScrollView/Viewport/Content");
 
-        bool hasNotSeen = false;
+        bool hasNotSeenBlock = false;
         for (int i = 0; i < SAVEDATA.BLOCKPEDIADATAKEY.Count; i++)
         {
             // Unlock data
@@ -110,12 +110,12 @@ public class SaveManager : MonoBehaviour
             }
             else
             {
-                hasNotSeen = true;
+                hasNotSeenBlock = true;
             }
         }
 
         // Unlock new tag indicator
-        if (hasNotSeen)
+        if (hasNotSeenBlock)
         {
             GameMenuManager.INSTANCE.blockpediaNewTag.SetActive(true);
         }
@@ -123,7 +123,7 @@ public class SaveManager : MonoBehaviour
         // Load Hammerpedia Entries.
         GameObject hammerContent = GameObject.Find("HammerpediaPanel/HammerpediaScrollView/Viewport/Content");
 
-        bool hasNotSeen2 = false;
+        bool hasNotSeenHammer = false;
         for (int i = 0; i < SAVEDATA.HAMMERPEDIADATAKEY.Count; i++)
         {
             // Unlock data
@@ -138,12 +138,12 @@ public class SaveManager : MonoBehaviour
             }
             else
             {
-                hasNotSeen2 = true;
+                hasNotSeenHammer = true;
             }
         }
 
         // Unlock new tag indicator
-        if (hasNotSeen2)
+        if (hasNotSeenHammer)
         {
             GameMenuManager.INSTANCE.hammerpediaNewTag.SetActive(true);
         }
