@@ -48,7 +48,7 @@ public class GooglePurchase
         GooglePurchase p = JsonUtility.FromJson<GooglePurchase>(json);
         // Payload is itself JSON text, so it is parsed again to fill PayloadData and its nested
         // JsonData.
-        p.PayloadData = global::PayloadData.FromJson(p.Payload);
+        p.PayloadData = PayloadData.FromJson(p.Payload);
         return p;
     } 
 }

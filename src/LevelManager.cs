@@ -92,7 +92,7 @@ public class LevelManager : MonoBehaviour {
             resultsRetryButton.transform.Find("RetryIndicatorWatch").gameObject.SetActive(true);
         }
         if (newBlockDataKey != "NONE" && SaveManager.SAVEDATA != null) {
-            var keys = newBlockDataKey.Split(new char[] {','});
+            var keys = newBlockDataKey.Split(',');
             // The new-block popup is hidden only when every key, split on commas as QuitAndSaveGame
             // does, is already stored with value 1.
             if (Array.TrueForAll(keys, k => SaveManager.SAVEDATA.BLOCKPEDIADATAKEY.IndexOf(k) is var i && i != -1 && SaveManager.SAVEDATA.BLOCKPEDIAVALUE[i] == 1)) {
@@ -123,8 +123,8 @@ public class LevelManager : MonoBehaviour {
             speedBreakTimer += Time.deltaTime;
             // Shows seconds with two-digit hundredths: 12.5 becomes "12" and "50", and 3 becomes
             // "3" and "00".
-            var s = Math.Round(speedBreakTimer, 2).ToString(System.Globalization.CultureInfo.InvariantCulture).Split(new char[] {'.'});
-            speedBreakTimerLabel.text = s[0] + ".<size=35>" + (s.Length == 2 ? s[1].PadRight(2, '0') : "00") + "</size>";
+            var timeParts = Math.Round(speedBreakTimer, 2).ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.');
+            speedBreakTimerLabel.text = timeParts[0] + ".<size=35>" + (timeParts.Length == 2 ? timeParts[1].PadRight(2, '0') : "00") + "</size>";
         } else if (speedBreakLevel && GAMEOVER && !speedBreakResultsTrigger) {
             // A speed break counts as a success only when every hammer has been used.
             if (hammerLevelList.Count == 0) {
@@ -227,7 +227,7 @@ public class LevelManager : MonoBehaviour {
     /// </summary>
     public void QuitAndSaveGame() {
         if (newBlockDataKey != "NONE") {
-            var keys = newBlockDataKey.Split(new char[] {','});
+            var keys = newBlockDataKey.Split(',');
             for (var i = 0; i < keys.Length; ++i) {
                 if (SaveManager.SAVEDATA.BLOCKPEDIADATAKEY.IndexOf(keys[i]) == -1) {
                     SaveManager.SAVEDATA.BLOCKPEDIADATAKEY.Add(keys[i]);
@@ -236,7 +236,7 @@ public class LevelManager : MonoBehaviour {
             }
         }
         if (newHammerDataKey != "NONE") {
-            var keys = newHammerDataKey.Split(new char[] {','});
+            var keys = newHammerDataKey.Split(',');
             for (var i = 0; i < keys.Length; ++i) {
                 if (SaveManager.SAVEDATA.HAMMERPEDIADATAKEY.IndexOf(keys[i]) == -1) {
                     SaveManager.SAVEDATA.HAMMERPEDIADATAKEY.Add(keys[i]);
